@@ -1,0 +1,35 @@
+using UnityEngine;
+
+public class RandomSpawn : MonoBehaviour {
+
+    public TBE_3DCore.TBE_RoomProperties tbeRoom;
+    public Hero hero;
+
+    void Awake() {
+        // Picks a random XZ point over the room collider's size, offset from the room's position.
+        // One random value scales both axes, so points fall on a diagonal line.
+        var rcb = tbeRoom.GetComponent<Collider>().bounds;
+        var tbesize = rcb.size;
+        var sz = new Vector2(tbesize.x, tbesize.z);
+        var dif = sz * Random.value;
+        dif += new Vector2(
+                  tbeRoom.transform.position.x,
+                  tbeRoom.transform.position.z);
+        var oldPos = hero.gameObject.transform.position;
+        oldPos.x = dif.x;
+        oldPos.z = dif.y;
+        hero.gameObject.transform.position = oldPos;
+
+        // Random heading around the vertical axis, from 0 to 360 degrees.
+        hero.gameObject.transform.rotation = Quaternion.AngleAxis(Random.value *
+        360f, Vector3.up);
+    }
+
+    void Start () {
+
+    }
+
+    void Update(){
+
+    }
+}
