@@ -179,6 +179,12 @@ public class AssetBundleLoader : MonoBehaviour {
 		return ad.asset;
 	}
 
+	public T GetAsset<T>(string name) where T : Object
+	{
+		// The shared asset itself, not a copy: clips are played, never changed.
+		return GetAsset(name, false) as T;
+	}
+
 	public string LocalPath(string url)
 	{
 		string uriPath = System.Uri.EscapeUriString(url.Replace('\\', '/'));

@@ -2,17 +2,6 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Enumeration that describes the type of a character.
-/// </summary>
-public enum CharacterType
-{
-    NONE,
-    HERO,
-    ENEMY,
-    DEFAULT
-}
-
-/// <summary>
 /// Base class for a character's stats.
 /// </summary>
 /// <remarks>

@@ -69,7 +69,7 @@ public class Combat : GameState {
 	private void onQueueComplete() 
 	{				
 		// Clearing the queue on an IN_TRIGGER area keeps that fight from starting again.
-		if (game.currentArea != null && game.currentArea.type == Area.AreaType.IN_TRIGGER) {
+		if (game.currentArea != null && game.currentArea.type == EventArea.EventAreaTypes.IN_TRIGGER) {
 			game.currentArea.combatQueue = null;
 		}
 
@@ -143,7 +143,7 @@ public class Combat : GameState {
 				return;
 			}
 			//If pushback is used during enemy idle, riposte.
-			else if (CombatSystem.isRunning && CombatSystem.current.currentQueue.currentCombatStepType == CombatSequenceStepType.IDLE && CombatSystem.current.currentQueue.canRiposte()) {
+			else if (CombatSystem.isRunning && CombatSystem.current.currentQueue.currentCombatStepType == CombatSequenceStepType.WATCHFUL && CombatSystem.current.currentQueue.canRiposte()) {
 				CombatSystem.current.currentQueue.RiposteAgainstPushback();
 			}
 			
@@ -201,7 +201,7 @@ public class Combat : GameState {
 			}
 
 			//If current step is IDLE, and current element has watchful, and step delay is done
-			watchful = (CombatSystem.current.currentQueue.currentCombatStepType == CombatSequenceStepType.IDLE && CombatSystem.current.currentQueue.canRiposte() && CombatSystem.current.currentQueue.isStepDelayDone);
+			watchful = (CombatSystem.current.currentQueue.currentCombatStepType == CombatSequenceStepType.WATCHFUL && CombatSystem.current.currentQueue.canRiposte() && CombatSystem.current.currentQueue.isStepDelayDone);
 		}
 		
 		// Only a swing matching the current direction can land.

@@ -13,6 +13,7 @@ public class EventArea : MonoBehaviour
     public enum EventAreaTypes : int
     {
         COMBAT,
+        IN_TRIGGER,
     }
 
     public EventAreaTypes type;

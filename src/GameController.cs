@@ -592,7 +592,7 @@ public class GameController : MonoBehaviour
 		
 		currentArea = area;
 		
-		if(area.type == AreaType.COMBAT)
+		if(area.type == EventArea.EventAreaTypes.COMBAT)
 		{			
 			Combat.combatQueue = currentArea.combatQueue;
 			inCombatArea = true;

@@ -30,7 +30,7 @@ public class InputController: MonoBehaviour {
 	protected InputActionName[] stopsPreviousActions = {
 		InputActionName.PUSHAWAY, InputActionName.ATTACK_BEHIND, InputActionName.ATTACK_FRONT, InputActionName.ATTACK_LEFT, InputActionName.ATTACK_RIGHT
 	};
-	protected InputActionName lastActionName = InputActionName.UNDEFINED;
+	protected InputActionName lastActionName = InputActionName.NULL;
 	protected float lastActionEndTime = float.MinValue;
 
 	void Awake() {

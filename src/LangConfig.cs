@@ -2,9 +2,9 @@ using UnityEngine;
 
 [System.Serializable]
 public class LangConfig : MonoBehaviour {
-	[HideInInspector] public ScriptableObject currentAudioClipData;
+	[HideInInspector] public ExternAudioClipData currentAudioClipData;
 
-    [HideInInspector] public ScriptableObject currentFloatData;
+    [HideInInspector] public ExternFloatData currentFloatData;
 
 	[HideInInspector][SerializeField] public string id;
 	[HideInInspector][SerializeField] public string appliedLang;
@@ -50,7 +50,7 @@ public class LangConfig : MonoBehaviour {
                 }
             }
 
-            return this.currentFloatData = Resources.Load<ScriptableObject>(found.floatDataPath);
+            return this.currentFloatData = Resources.Load<ScriptableObject>(found.floatDataPath) as ExternFloatData;
         }
     }
 
@@ -72,7 +72,7 @@ public class LangConfig : MonoBehaviour {
                 }
             }
 
-            return this.currentAudioClipData = Resources.Load<ScriptableObject>(found.audioClipDataPath);
+            return this.currentAudioClipData = Resources.Load<ScriptableObject>(found.audioClipDataPath) as ExternAudioClipData;
         }
     }
 

@@ -5,5 +5,6 @@ using UnityEngine;
 /// </summary>
 public enum VirtualControllerType {
     JOYSTICK,
-    TWOSTEPCONTROL
+    TWOSTEPCONTROL,
+    CONV_1
 }

@@ -1,0 +1,212 @@
+// The scenes the game loads, built in code with the objects and inspector values a scene file would hold.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using TBE_3DCore;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+
+public static class Scenes
+{
+	public const int Init = 0, Menu = 1, Loader = 2, Credits = 3, Level = 4;
+	static readonly string[] names = { "Nav - Init", "Nav - Menu", "Nav - SceneLoader", "Nav - Credits", "Level 1" };
+
+	public static void Register()
+	{
+		Engine.RegisterScene(names[Init], Init, BuildInit);
+	}
+
+	/// <summary>The clips of one library in data/clips.txt: lines "library name seconds [category]".</summary>
+	static List<string[]> Table(string library)
+	{
+		var rows = new List<string[]>();
+		foreach (string line in File.ReadAllLines(Path.Combine(Host.dataPath, "clips.txt")))
+		{
+			string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length >= 3 && w[0] == library)
+			{
+				rows.Add(w);
+			}
+		}
+		return rows;
+	}
+
+	static AudioClip Clip(string[] row)
+	{
+		return new AudioClip(row[1], float.Parse(row[2], CultureInfo.InvariantCulture));
+	}
+
+	static GameObject Obj(string name, GameObject parent = null)
+	{
+		var go = new GameObject();
+		go.name = name;
+		if (parent != null)
+		{
+			go.transform.parent = parent.transform;
+		}
+		return go;
+	}
+
+	/// <summary>Sets an inspector value, private [SerializeField] ones included.</summary>
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+	}
+
+	static EmbedAudioLibrary Embedded(GameObject go, string library)
+	{
+		var lib = go.AddComponent<EmbedAudioLibrary>();
+		var sounds = new List<EmbedAudioClip>();
+		foreach (string[] row in Table(library))
+		{
+			sounds.Add(new EmbedAudioClip { name = row[1], category = row.Length > 3 ? row[3] : "", audioClip = Clip(row) });
+		}
+		lib.sounds = sounds.ToArray();
+		return lib;
+	}
+
+	static SceneDescriptor Descriptor(int index, int next, bool canSave)
+	{
+		return new SceneDescriptor { sceneID = index, index = index, nextSceneID = next, nextSceneIndex = next, sceneName = names[index], fullName = names[index], canSave = canSave, sceneDataPath = "SceneData/" + index };
+	}
+
+	static SceneConfig Config(int index, int next, GameStates startState)
+	{
+		var config = Obj("SceneConfig").AddComponent<SceneConfig>();
+		config.currentSceneIndex = index;
+		config.nextSceneIndex = next;
+		config.startState = startState;
+		return config;
+	}
+
+	/// <summary>Build scene 0: the game's persistent objects, and the front end that checks the bundles.</summary>
+	static void BuildInit()
+	{
+		var mixer = new AudioMixer();
+		mixer.Expose("EnvironmentVolume", 0f);
+		mixer.Expose("GameVolume", 0f);
+		mixer.Expose("MasterVolume", 0f);
+		mixer.Expose("CombatCutoff", 22000f);
+		mixer.Expose("EnvironmentCutoff", 22000f);
+
+		var hero = Obj("Blake");
+		Obj("Feet", hero).AddComponent<AudioSource>();
+		var slots = Obj("Slots", hero);
+		var heroScript = hero.AddComponent<Hero>();
+		heroScript.slotContainer = slots;
+		heroScript.NORTH = Slot("NORTH", slots, new Vector3(0, 0, 2));
+		heroScript.EAST = Slot("EAST", slots, new Vector3(2, 0, 0));
+		heroScript.SOUTH = Slot("SOUTH", slots, new Vector3(0, 0, -2));
+		heroScript.WEST = Slot("WEST", slots, new Vector3(-2, 0, 0));
+		heroScript.masterMix = mixer;
+		heroScript.DialogueMixGroup = new AudioMixerGroup();
+		heroScript.CinematicsMixGroup = new AudioMixerGroup();
+		heroScript.SFXMixGroup = new AudioMixerGroup();
+		heroScript.EnvironmentalMixGroup = new AudioMixerGroup();
+		heroScript.CombatMixGroup = new AudioMixerGroup();
+		heroScript.heroDefaultStats = new HeroStats();
+		heroScript.stepsSoundCategories = new List<StepSoundCategory> {
+			new StepSoundCategory { palier = 0, timeInterval = 0.3f, category = "run" },
+			new StepSoundCategory { palier = 1, timeInterval = 0.5f, category = "walk" },
+			new StepSoundCategory { palier = 2, timeInterval = 0.8f, category = "sneak" },
+		};
+		hero.AddComponent<Rigidbody>();
+		hero.AddComponent<BoxCollider>();
+
+		var gameObject = Obj("GameController");
+		var game = gameObject.AddComponent<GameController>();
+		game.joystickForwardSpeedConfig = new JoystickSteps { steps = new[] {
+			new JoystickValue { palier = 0, minThreshold = 0.9f, speed = 4f, turnSpeed = 60f },
+			new JoystickValue { palier = 1, minThreshold = 0.4f, speed = 2f, turnSpeed = 60f },
+			new JoystickValue { palier = 2, minThreshold = 0.1f, speed = 1f, turnSpeed = 60f },
+		} };
+		game.joystickBackwardSpeedConfig = new JoystickSteps { steps = new[] {
+			new JoystickValue { palier = 2, minThreshold = 0.1f, speed = 1f, turnSpeed = 60f },
+		} };
+		game.joystickTurnSpeed = 60f;
+		game.joystickTurn = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		game.easyTouch = gameObject.AddComponent<EasyTouch>();
+		game.joystick = gameObject.AddComponent<ETCJoystick>();
+		var camera = Obj("Main Camera", gameObject);
+		game.cam = camera.AddComponent<Camera>();
+		game.cameraObject = camera;
+		game.trail = Obj("Trail", gameObject).AddComponent<TrailRenderer>();
+		var canvas = Obj("Canvas", gameObject);
+		canvas.AddComponent<Canvas>();
+		var clouds = Obj("Clouds", canvas);
+		game.clouds = clouds.AddComponent<CloudUI>();
+		game.clouds.cloud1 = Obj("Cloud1", clouds).AddComponent<RawImage>();
+		game.clouds.cloud2 = Obj("Cloud2", clouds).AddComponent<RawImage>();
+		game.clouds.FlatColor = Obj("FlatColor", clouds).AddComponent<RawImage>();
+		game.screenHider = Obj("ScreenHider", canvas);
+		game.defaultGameOver = Obj("GameOver", gameObject).AddComponent<GameOver>();
+		game.inputActionAllowDelay = new InputActionAllowDelay[0];
+		game.buildConfigComponent = gameObject.AddComponent<BuildConfig>();
+		game.buildConfigComponent.setup = true;
+		game.buildConfigComponent.builds = new List<BuildDescriptor> { new BuildDescriptor { buildName = "desktop", scenes = new List<SceneDescriptor> {
+			Descriptor(Init, Menu, false), Descriptor(Menu, Level, false), Descriptor(Loader, Menu, false),
+			Descriptor(Credits, Menu, false), Descriptor(Level, Menu, true),
+		} } };
+
+		var library = Obj("AudioManager").AddComponent<AudioLibrary>();
+		library.sounds = new List<Sound>();
+		foreach (string[] row in Table("game"))
+		{
+			var sound = new Sound { description = new SoundDescription(row[1], "Audio", "Audio/" + row[1], "wav"), m_clip = new ExternAudioClip { m_defaultAudioClipPath = "Audio/" + row[1] + ".wav" } };
+			sound.description.category = row.Length > 3 ? row[3] : "";
+			library.sounds.Add(sound);
+		}
+
+		Config(Init, Menu, GameStates.NULL);
+		Obj("LocalServers").AddComponent<LocalServers>();
+		var front = Obj("FrontEnd");
+		var check = front.AddComponent<CheckInitConfigs>();
+		check.soundsFR = Embedded(Obj("SoundsFR", front), "fr");
+		check.soundsEN = Embedded(Obj("SoundsEN", front), "en");
+		check.generic = Embedded(Obj("Generic", front), "generic");
+		check.assetBundleNames = File.ReadAllLines(Path.Combine(Host.dataPath, "bundles.txt"));
+		check.headphonesWarningGO = Obj("HeadphonesWarning", canvas);
+		var bar = Obj("ProgressBar", canvas);
+		check.progressUI = bar.AddComponent<UIBottomProgressBar>();
+		check.progressUI.barRectTransform = bar.AddComponent<RectTransform>();
+		var intro = Obj("Intro", canvas);
+		check.canvasIntro = intro.AddComponent<CanvasIntro>();
+		check.canvasIntro.images = new[] { Logo("VelraniaLogo", intro), Logo("SelraRoLogo", intro), Logo("presentent", intro), Logo("ABL", intro) };
+		check.canvasIntro.fadeInTime = 0.5f;
+		check.canvasIntro.fadeOutTime = 0.5f;
+		check.canvasIntro.outTime = 0.2f;
+		check.canvasIntro.stayTime = 2f;
+		var start = Obj("StartCheckpoint", front).AddComponent<GameEventCheckpoint>();
+		start.checkPointName = "start";
+		start.onGameEvent = GameEvent.SCENE_START;
+		check.start = start;
+	}
+
+	static GameObject Slot(string name, GameObject parent, Vector3 position)
+	{
+		var slot = Obj(name, parent);
+		slot.transform.localPosition = position;
+		slot.AddComponent<AudioSource>();
+		slot.AddComponent<TBE_Filter>();
+		return slot;
+	}
+
+	static Image Logo(string name, GameObject parent)
+	{
+		var logo = Obj(name, parent);
+		logo.SetActive(false);
+		return logo.AddComponent<Image>();
+	}
+}
+
+/// <summary>The scene's setting that points the game's servers at the stand-in servers on this machine.</summary>
+public class LocalServers : MonoBehaviour
+{
+	void Start()
+	{
+		GameController.current.assetBundles.server = Host.server + "assets/";
+	}
+}
