@@ -17,6 +17,8 @@ public static class Scenes
 	public static void Register()
 	{
 		Engine.RegisterScene(names[Init], Init, BuildInit);
+		Engine.RegisterScene(names[Menu], Menu, BuildMenu);
+		Engine.RegisterScene(names[Loader], Loader, BuildLoader);
 	}
 
 	/// <summary>The clips of one library in data/clips.txt: lines "library name seconds [category]".</summary>
@@ -151,15 +153,6 @@ public static class Scenes
 			Descriptor(Credits, Menu, false), Descriptor(Level, Menu, true),
 		} } };
 
-		var library = Obj("AudioManager").AddComponent<AudioLibrary>();
-		library.sounds = new List<Sound>();
-		foreach (string[] row in Table("game"))
-		{
-			var sound = new Sound { description = new SoundDescription(row[1], "Audio", "Audio/" + row[1], "wav"), m_clip = new ExternAudioClip { m_defaultAudioClipPath = "Audio/" + row[1] + ".wav" } };
-			sound.description.category = row.Length > 3 ? row[3] : "";
-			library.sounds.Add(sound);
-		}
-
 		Config(Init, Menu, GameStates.NULL);
 		Obj("LocalServers").AddComponent<LocalServers>();
 		var front = Obj("FrontEnd");
@@ -183,6 +176,40 @@ public static class Scenes
 		start.checkPointName = "start";
 		start.onGameEvent = GameEvent.SCENE_START;
 		check.start = start;
+	}
+
+	/// <summary>The scene's AudioLibrary: the sounds of the table's "game" rows, found in the loaded bundles.</summary>
+	static void Library()
+	{
+		var library = Obj("Sounds").AddComponent<AudioLibrary>();
+		library.sounds = new List<Sound>();
+		foreach (string[] row in Table("game"))
+		{
+			var sound = new Sound { description = new SoundDescription(row[1], "Audio/", "Assets/Resources/Audio/" + row[1] + ".wav", ".wav"), m_clip = new ExternAudioClip { m_defaultAudioClipPath = "Audio/" + row[1] + ".wav" } };
+			sound.description.category = row[2];
+			sound.description.m_defaultVolume = new ExternFloat { m_fixedValue = 1f };
+			library.sounds.Add(sound);
+		}
+
+	}
+
+	/// <summary>The main menu: ABLInit adds MainMenu once the scene has started.</summary>
+	static void BuildMenu()
+	{
+		Config(Menu, Level, GameStates.Menu);
+		Library();
+		var menu = Obj("Menu");
+		var init = menu.AddComponent<ABLInit>();
+		var start = Obj("StartCheckpoint", menu).AddComponent<GameEventCheckpoint>();
+		start.checkPointName = "menu start";
+		start.onGameEvent = GameEvent.SCENE_START;
+		init.start = start;
+	}
+
+	/// <summary>The scene between two scenes, that loads the next scene's bundles.</summary>
+	static void BuildLoader()
+	{
+		Obj("SceneLoader").AddComponent<SceneLoaderAsync>().loadingSound = Clip(Table("loader")[0]);
 	}
 
 	static GameObject Slot(string name, GameObject parent, Vector3 position)

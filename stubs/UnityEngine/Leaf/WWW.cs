@@ -12,49 +12,51 @@ namespace UnityEngine
 	{
 		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
+		// The simulated speed of the network: an http:// body arrives over this many bytes a second of game time.
+		public static float bytesPerSecond = 256f;
+
 		readonly string url;
-		readonly object gate = new object();
 		byte[] data;
 		string failure;
-		float loaded;
-		bool done;
+		float start, duration;
 		AssetBundle bundle;
 
-		// A file:// URL is read at once, so that runs stay repeatable; an http:// URL is fetched on a
-		// background task.
+		// Both kinds of URL are read at once, so that runs stay repeatable; an http:// body is then
+		// handed over as the simulated network brings it in.
 		public WWW(string url)
 		{
 			this.url = url;
+			start = Time.time;
 			Uri uri;
 			if (!Uri.TryCreate(url, UriKind.Absolute, out uri))
-				Finish(null, "Invalid URL: " + url);
+				failure = "Invalid URL: " + url;
 			else if (uri.IsFile)
-				ReadFile(uri.LocalPath);
+				ReadFile("/" + Uri.UnescapeDataString(url.Substring("file:".Length)).TrimStart('/'));
 			else if (uri.Scheme == "http" || uri.Scheme == "https")
-				Task.Run(() => Fetch(uri));
+				Fetch(uri);
 			else
-				Finish(null, "Unsupported protocol: " + uri.Scheme);
+				failure = "Unsupported protocol: " + uri.Scheme;
 		}
 
 		public bool isDone
 		{
-			get { lock (gate) return done; }
+			get { return Time.time >= start + duration; }
 		}
 
 		public float progress
 		{
-			get { lock (gate) return done ? 1f : loaded; }
+			get { return duration > 0f ? Math.Min(1f, (Time.time - start) / duration) : 1f; }
 		}
 
 		// Null on success, else what went wrong (an HTTP status other than 2xx is an error).
 		public string error
 		{
-			get { lock (gate) return failure; }
+			get { return isDone ? failure : null; }
 		}
 
 		public byte[] bytes
 		{
-			get { lock (gate) return data ?? new byte[0]; }
+			get { return isDone && data != null ? data : new byte[0]; }
 		}
 
 		public string text
@@ -109,61 +111,36 @@ namespace UnityEngine
 		{
 			try
 			{
-				Finish(File.ReadAllBytes(path), null);
+				data = File.ReadAllBytes(path);
 			}
 			catch (Exception)
 			{
-				Finish(null, "Couldn't open file " + path);
+				failure = "Couldn't open file " + path;
 			}
 		}
 
-		async Task Fetch(Uri uri)
+		void Fetch(Uri uri)
 		{
 			try
 			{
-				using (HttpResponseMessage response = await http.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead))
+				using (HttpResponseMessage response = http.GetAsync(uri).GetAwaiter().GetResult())
 				{
 					if (!response.IsSuccessStatusCode)
 					{
-						Finish(null, (int)response.StatusCode + " " + response.ReasonPhrase);
+						failure = (int)response.StatusCode + " " + response.ReasonPhrase;
 						return;
 					}
-					long total = response.Content.Headers.ContentLength ?? -1;
-					MemoryStream body = new MemoryStream();
-					using (Stream stream = await response.Content.ReadAsStreamAsync())
-					{
-						byte[] buffer = new byte[16384];
-						int n;
-						while ((n = await stream.ReadAsync(buffer, 0, buffer.Length)) > 0)
-						{
-							body.Write(buffer, 0, n);
-							if (total > 0)
-							{
-								lock (gate)
-									loaded = Math.Min(0.99f, (float)body.Length / total);
-							}
-						}
-					}
-					Finish(body.ToArray(), null);
+					data = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
+					duration = data.Length / bytesPerSecond;
 				}
 			}
 			catch (TaskCanceledException)
 			{
-				Finish(null, "Request timeout");
+				failure = "Request timeout";
 			}
 			catch (Exception e)
 			{
-				Finish(null, e.Message);
-			}
-		}
-
-		void Finish(byte[] body, string message)
-		{
-			lock (gate)
-			{
-				data = body;
-				failure = message;
-				done = true;
+				failure = e.Message;
 			}
 		}
 	}
