@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
 
-public static class Scenes
+public static partial class Scenes
 {
 	public const int Init = 0, Menu = 1, Loader = 2, Credits = 3, Level = 4;
 	static readonly string[] names = { "Nav - Init", "Nav - Menu", "Nav - SceneLoader", "Nav - Credits", "Level 1" };
@@ -19,18 +19,19 @@ public static class Scenes
 		Engine.RegisterScene(names[Init], Init, BuildInit);
 		Engine.RegisterScene(names[Menu], Menu, BuildMenu);
 		Engine.RegisterScene(names[Loader], Loader, BuildLoader);
+		Engine.RegisterScene(names[Credits], Credits, BuildCredits);
+		Engine.RegisterScene(names[Level], Level, BuildLevel);
 	}
 
-	/// <summary>The clips of one library in data/clips.txt: lines "library name seconds [category]".</summary>
+	/// <summary>The rows of data/clips/LIBRARY.txt: "name seconds [category]", or "name category" for an AudioLibrary.</summary>
 	static List<string[]> Table(string library)
 	{
 		var rows = new List<string[]>();
-		foreach (string line in File.ReadAllLines(Path.Combine(Host.dataPath, "clips.txt")))
+		foreach (string line in File.ReadAllLines(Path.Combine(Host.dataPath, "clips", library + ".txt")))
 		{
-			string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-			if (w.Length >= 3 && w[0] == library)
+			if (!line.StartsWith("#"))
 			{
-				rows.Add(w);
+				rows.Add(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
 			}
 		}
 		return rows;
@@ -38,7 +39,7 @@ public static class Scenes
 
 	static AudioClip Clip(string[] row)
 	{
-		return new AudioClip(row[1], float.Parse(row[2], CultureInfo.InvariantCulture));
+		return new AudioClip(row[0], float.Parse(row[1], CultureInfo.InvariantCulture));
 	}
 
 	static GameObject Obj(string name, GameObject parent = null)
@@ -64,7 +65,7 @@ public static class Scenes
 		var sounds = new List<EmbedAudioClip>();
 		foreach (string[] row in Table(library))
 		{
-			sounds.Add(new EmbedAudioClip { name = row[1], category = row.Length > 3 ? row[3] : "", audioClip = Clip(row) });
+			sounds.Add(new EmbedAudioClip { name = row[0], category = row.Length > 2 ? row[2] : "", audioClip = Clip(row) });
 		}
 		lib.sounds = sounds.ToArray();
 		return lib;
@@ -178,26 +179,26 @@ public static class Scenes
 		check.start = start;
 	}
 
-	/// <summary>The scene's AudioLibrary: the sounds of the table's "game" rows, found in the loaded bundles.</summary>
-	static void Library()
+	/// <summary>The scene's AudioLibrary: the sounds of data/clips/LIBRARY.txt, whose clips come from the loaded bundles.</summary>
+	static AudioLibrary Library(string name)
 	{
 		var library = Obj("Sounds").AddComponent<AudioLibrary>();
 		library.sounds = new List<Sound>();
-		foreach (string[] row in Table("game"))
+		foreach (string[] row in Table(name))
 		{
-			var sound = new Sound { description = new SoundDescription(row[1], "Audio/", "Assets/Resources/Audio/" + row[1] + ".wav", ".wav"), m_clip = new ExternAudioClip { m_defaultAudioClipPath = "Audio/" + row[1] + ".wav" } };
-			sound.description.category = row[2];
+			var sound = new Sound { description = new SoundDescription(row[0], "Audio/", "Assets/Resources/Audio/" + row[0] + ".wav", ".wav"), m_clip = new ExternAudioClip { m_defaultAudioClipPath = "Audio/" + row[0] + ".wav" } };
+			sound.description.category = row[1];
 			sound.description.m_defaultVolume = new ExternFloat { m_fixedValue = 1f };
 			library.sounds.Add(sound);
 		}
-
+		return library;
 	}
 
 	/// <summary>The main menu: ABLInit adds MainMenu once the scene has started.</summary>
 	static void BuildMenu()
 	{
 		Config(Menu, Level, GameStates.Menu);
-		Library();
+		Library("menu");
 		var menu = Obj("Menu");
 		var init = menu.AddComponent<ABLInit>();
 		var start = Obj("StartCheckpoint", menu).AddComponent<GameEventCheckpoint>();

@@ -27,6 +27,7 @@ public class SceneConfig : MonoBehaviour {
 		}
 		SceneDescriptor scene = game.gameData.buildConfig.getSceneDescriptor (currentSceneIndex);
 		currentFullSceneName = scene.fullName;
+		game.canLoadNewScene = true;
 		game.setupHeroAtSpawn ();
 		if (GameController.onSceneStarted != null) {
 			GameController.onSceneStarted (scene);
