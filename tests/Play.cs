@@ -16,6 +16,32 @@ public static class Play
 		return dir;
 	}
 
+	/// <summary>Typed input that goes from a start with the bundles on disk, through the intro and a new game, into the level.</summary>
+	public static readonly string[] ToLevel = { "wait 22", "tap Action 2", "wait 3", "tap Action 2", "wait 5" };
+
+	static string prepared;
+
+	/// <summary>A save folder in which a first start has already downloaded the bundles and heard the menu's instructions.</summary>
+	public static string PreparedSave(Servers servers)
+	{
+		lock (exe)
+		{
+			if (prepared == null)
+			{
+				prepared = NewSave();
+				Run(prepared, new[] { "wait 9", "tap Action 2", "wait 5", "tap Action 2", "wait 7", "tap Action 2", "wait 70" }, "--server", servers.url + "ok/");
+			}
+			string save = NewSave();
+			foreach (string f in Directory.GetFiles(prepared, "*", SearchOption.AllDirectories))
+			{
+				string target = Path.Combine(save, Path.GetRelativePath(prepared, f));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(f, target);
+			}
+			return save;
+		}
+	}
+
 	public static List<string> Run(string save, string[] commands, params string[] args)
 	{
 		var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
