@@ -49,7 +49,9 @@ public static class Host
 				break;
 			case "axis":
 				int cut = arg.LastIndexOf(' ');
-				Engine.SetAxis(arg.Substring(0, cut), float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture));
+				string axis = arg.Substring(0, cut);
+				// The project's Input Manager inverts Vertical: up (1) walks forward and swings to the front.
+				Engine.SetAxis(axis, (axis == "Vertical" ? -1 : 1) * float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture));
 				break;
 			case "wait":
 				waitUntil = Time.time + float.Parse(arg, CultureInfo.InvariantCulture);

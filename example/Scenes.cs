@@ -11,8 +11,8 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-	public const int Init = 0, Menu = 1, Loader = 2, Credits = 3, Level = 4;
-	static readonly string[] names = { "Nav - Init", "Nav - Menu", "Nav - SceneLoader", "Nav - Credits", "Level 1" };
+	public const int Init = 0, Menu = 1, Loader = 2, Credits = 3, Level = 4, End = 5;
+	static readonly string[] names = { "Nav - Init", "Nav - Menu", "Nav - SceneLoader", "Nav - Credits", "Level 1", "The End" };
 
 	public static void Register()
 	{
@@ -21,6 +21,7 @@ public static partial class Scenes
 		Engine.RegisterScene(names[Loader], Loader, BuildLoader);
 		Engine.RegisterScene(names[Credits], Credits, BuildCredits);
 		Engine.RegisterScene(names[Level], Level, BuildLevel);
+		Engine.RegisterScene(names[End], End, BuildEnd);
 	}
 
 	/// <summary>The rows of data/clips/LIBRARY.txt: "name seconds [category]", or "name category" for an AudioLibrary.</summary>
@@ -151,7 +152,7 @@ public static partial class Scenes
 		game.buildConfigComponent.setup = true;
 		game.buildConfigComponent.builds = new List<BuildDescriptor> { new BuildDescriptor { buildName = "desktop", scenes = new List<SceneDescriptor> {
 			Descriptor(Init, Menu, false), Descriptor(Menu, Level, false), Descriptor(Loader, Menu, false),
-			Descriptor(Credits, Menu, false), Descriptor(Level, Menu, true),
+			Descriptor(Credits, Menu, false), Descriptor(Level, End, true), Descriptor(End, Menu, true),
 		} } };
 
 		Config(Init, Menu, GameStates.NULL);
@@ -211,6 +212,13 @@ public static partial class Scenes
 	static void BuildLoader()
 	{
 		Obj("SceneLoader").AddComponent<SceneLoaderAsync>().loadingSound = Clip(Table("loader")[0]);
+	}
+
+	/// <summary>The last game scene: the end of the prototype.</summary>
+	static void BuildEnd()
+	{
+		Config(End, Menu, GameStates.NULL);
+		Obj("ProtoEnd").AddComponent<ProtoEnd>().endClip = Clip(Table("end")[0]);
 	}
 
 	static GameObject Slot(string name, GameObject parent, Vector3 position)

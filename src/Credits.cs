@@ -7,7 +7,7 @@ public class Credits : GameState {
 
 	public override void Initialize ()
 	{		
-		game.StopControl();
+		game.StopControl(false);
 		game.input.attackMode = true;
 
 		game.input.SetupMetaControls();

@@ -26,7 +26,7 @@ public class SceneConfig : MonoBehaviour {
 			game.hasStarted = true;
 		}
 		SceneDescriptor scene = game.gameData.buildConfig.getSceneDescriptor (currentSceneIndex);
-		currentFullSceneName = scene.fullName;
+		currentFullSceneName = game.gameData.currentScene = scene.fullName;
 		game.canLoadNewScene = true;
 		game.setupHeroAtSpawn ();
 		if (GameController.onSceneStarted != null) {

@@ -2,7 +2,7 @@ using Xunit;
 
 public class FrontEndTests : IClassFixture<Servers>
 {
-	static readonly string[] throughWarnings = { "wait 9", "tap Action 2", "wait 5", "tap Action 2", "wait 7", "tap Action 2", "wait 30" };
+	static readonly string[] throughWarnings = { "wait 9", "tap Action 2", "wait 5", "tap Action 2", "wait 7", "tap Action 2", "wait 45" };
 	readonly Servers servers;
 
 	public FrontEndTests(Servers servers)
@@ -10,35 +10,26 @@ public class FrontEndTests : IClassFixture<Servers>
 		this.servers = servers;
 	}
 
-	static void InOrder(System.Collections.Generic.List<string> lines, params string[] texts)
-	{
-		int at = 0;
-		foreach (string t in texts)
-		{
-			at = Play.Find(lines, t, at);
-			Assert.True(at >= 0, t + " missing or out of order:\n" + string.Join("\n", lines));
-		}
-	}
-
 	[Fact]
 	public void FirstStartDownloadsTheBundlesThenTheIntroLeadsToTheMenu_AndASecondStartSkipsTheWarnings()
 	{
 		string save = Play.NewSave();
 		var lines = Play.Run(save, throughWarnings, "--server", servers.url + "ok/");
-		InOrder(lines, ": START_METTEZCASQUE_M_1", ": START_VOIXGAUCHE_M_1", ": START_VATELECHARGER_M_1", "heartbeat", ": loading", ": percent",
-			": velrania", ": frculture", ": present", ": abl", ": loading", ": bienvenue");
+		Play.InOrder(lines, ": START_METTEZCASQUE_M_1", ": START_VOIXGAUCHE_M_1", ": START_VATELECHARGER_M_1", "heartbeat", ": loading", ": percent",
+			": velrania", ": frculture", ": present", ": abl", ": loading", ": bienvenue",
+			": speech_instructions", ": instruction_selectionner", ": instruction_retourner", ": retourmenu");
 		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(save, "assetbundles", "0.3", "menu.fr")));
 
 		lines = Play.Run(save, new[] { "wait 20" }, "--server", servers.url + "ok/");
 		Assert.Equal(-1, Play.Find(lines, "START_"));
-		InOrder(lines, ": velrania", ": bienvenue");
+		Play.InOrder(lines, ": velrania", ": bienvenue");
 	}
 
 	[Fact]
 	public void AStartWithTheServerDownSaysSoAndQuits()
 	{
 		var lines = Play.Run(Play.NewSave(), throughWarnings, "--server", "http://127.0.0.1:1/");
-		InOrder(lines, ": START_VATELECHARGER_M_1", ": noconnection", ": exit", "Application.Quit");
+		Play.InOrder(lines, ": START_VATELECHARGER_M_1", ": noconnection", ": exit", "Application.Quit");
 		Assert.Equal(-1, Play.Find(lines, ": velrania"));
 	}
 
@@ -46,7 +37,7 @@ public class FrontEndTests : IClassFixture<Servers>
 	public void ABundleMissingFromTheServerFailsAfterItsRetries()
 	{
 		var lines = Play.Run(Play.NewSave(), throughWarnings, "--server", servers.url + "broken/");
-		InOrder(lines, ": loading", "Error Downloading: menu.fr", ": failed", ": exit");
+		Play.InOrder(lines, ": loading", "Error Downloading: menu.fr", ": failed", ": exit");
 		Assert.Equal(-1, Play.Find(lines, ": velrania"));
 	}
 }

@@ -72,6 +72,32 @@ public static class Play
 		return lines;
 	}
 
+	/// <summary>Changes one saved value in the stand-in's PlayerPrefs file, as an earlier run would have saved it.</summary>
+	public static void SetPref(string save, string key, string value)
+	{
+		string file = Path.Combine(save, "playerprefs.txt");
+		string[] lines = File.ReadAllLines(file);
+		for (int i = 0; i < lines.Length; i++)
+		{
+			if (lines[i].StartsWith(key + "\t"))
+			{
+				lines[i] = lines[i].Substring(0, lines[i].LastIndexOf('\t') + 1) + value;
+			}
+		}
+		File.WriteAllLines(file, lines);
+	}
+
+	/// <summary>Asserts that the texts come in this order, each after the one before.</summary>
+	public static void InOrder(List<string> lines, params string[] texts)
+	{
+		int at = 0;
+		foreach (string t in texts)
+		{
+			at = Find(lines, t, at);
+			Xunit.Assert.True(at >= 0, t + " missing or out of order:\n" + string.Join("\n", lines));
+		}
+	}
+
 	/// <summary>The index of the first line after 'from' that contains text, or -1.</summary>
 	public static int Find(List<string> lines, string text, int from = 0)
 	{
