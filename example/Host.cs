@@ -9,6 +9,7 @@ public static class Host
 {
 	public static string dataPath = Path.Combine(AppContext.BaseDirectory, "data");
 	public static string server;
+	public static bool langCheck;
 	static float waitUntil;
 	static readonly List<string> released = new List<string>();
 

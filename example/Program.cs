@@ -10,6 +10,7 @@ public static class Program
 	{
 		bool fast = Array.IndexOf(args, "--fast") >= 0;
 		Host.Setup(Arg(args, "--save", "save"), Arg(args, "--server", "http://127.0.0.1:8765/"));
+		Host.langCheck = Array.IndexOf(args, "--lang-check") >= 0;
 		Engine.Output = line => Console.WriteLine(Time.time.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " " + line);
 		Engine.LoadScene(Arg(args, "--scene", "Nav - Init"));
 

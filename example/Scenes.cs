@@ -24,7 +24,7 @@ public static partial class Scenes
 		Engine.RegisterScene(names[End], End, BuildEnd);
 	}
 
-	/// <summary>The rows of data/clips/LIBRARY.txt: "name seconds [category]", or "name category" for an AudioLibrary.</summary>
+	/// <summary>The rows of data/clips/LIBRARY.txt: "name seconds [category]", or "name category [extern]" for an AudioLibrary.</summary>
 	static List<string[]> Table(string library)
 	{
 		var rows = new List<string[]>();
@@ -180,6 +180,16 @@ public static partial class Scenes
 		check.start = start;
 	}
 
+	/// <summary>The scene's LangConfig: the clip names of the sounds marked extern, per language, in Resources/Lang.</summary>
+	static void Languages()
+	{
+		var config = Obj("LangConfig").AddComponent<LangConfig>();
+		config.langData = new[] {
+			new LangConfigLanguages { lang = "fr", audioClipDataPath = "Lang/fr/clips", floatDataPath = "Lang/fr/floats" },
+			new LangConfigLanguages { lang = "en", audioClipDataPath = "Lang/en/clips", floatDataPath = "Lang/en/floats" },
+		};
+	}
+
 	/// <summary>The scene's AudioLibrary: the sounds of data/clips/LIBRARY.txt, whose clips come from the loaded bundles.</summary>
 	static AudioLibrary Library(string name)
 	{
@@ -190,6 +200,11 @@ public static partial class Scenes
 			var sound = new Sound { description = new SoundDescription(row[0], "Audio/", "Assets/Resources/Audio/" + row[0] + ".wav", ".wav"), m_clip = new ExternAudioClip { m_defaultAudioClipPath = "Audio/" + row[0] + ".wav" } };
 			sound.description.category = row[1];
 			sound.description.m_defaultVolume = new ExternFloat { m_fixedValue = 1f };
+			if (row.Length > 2)
+			{
+				Set(sound.m_clip, "m_extern", true);
+				Set(sound.m_clip, "m_externDataKey", row[0]);
+			}
 			library.sounds.Add(sound);
 		}
 		return library;
@@ -199,9 +214,12 @@ public static partial class Scenes
 	static void BuildMenu()
 	{
 		Config(Menu, Level, GameStates.Menu);
+		Languages();
 		Library("menu");
 		var menu = Obj("Menu");
 		var init = menu.AddComponent<ABLInit>();
+		init.bypassLangCheck = !Host.langCheck;
+		Set(init, "langdataurl", Host.server + "lang/");
 		var start = Obj("StartCheckpoint", menu).AddComponent<GameEventCheckpoint>();
 		start.checkPointName = "menu start";
 		start.onGameEvent = GameEvent.SCENE_START;

@@ -14,7 +14,7 @@ public class ABLInit : MonoBehaviour {
     
 	public bool bypassLangCheck = true;
 
-	private string langdataurl = "http://lang.example/ablang/";
+	[SerializeField] private string langdataurl = "http://lang.example/ablang/";
 	// Use this for initialization
 	void Start () {
         if (start != null)
@@ -83,13 +83,13 @@ public class ABLInit : MonoBehaviour {
 			}
 			CreateDirIfNotExist(pDataPath + "/" + currlang);
 
-			// clip.length is read before the null check, so a failed download throws here rather
-			// than being skipped.
+			// A failed download gives no clip, and that language is skipped.
 			AudioClip clip = www.GetAudioClip(false, false);
-			print("Loaded " + currlang + " " + langName + " " + clip.length);
 			// Dictionary.Add throws if two lang nodes share a name.
-			if(clip != null)
+			if(clip != null) {
+				print("Loaded " + currlang + " " + langName + " " + clip.length);
 				langNames.Add(currlang, clip);
+			}
 		}
 
 		TreeStructure menuTree = new TreeStructure();
