@@ -27,7 +27,7 @@ public static class Host
 		Scenes.Register();
 	}
 
-	/// <summary>One typed command: press|release|tap BUTTON, axis NAME VALUE, wait SECONDS, quit.</summary>
+	/// <summary>One typed command: press|release|tap BUTTON, axis NAME VALUE, click LABEL, send OBJECT MESSAGE, wait SECONDS, quit.</summary>
 	public static void Command(string line)
 	{
 		string[] w = line.Trim().Split(' ', 2);
@@ -50,6 +50,13 @@ public static class Host
 			case "axis":
 				int cut = arg.LastIndexOf(' ');
 				Engine.SetAxis(arg.Substring(0, cut), float.Parse(arg.Substring(cut + 1), CultureInfo.InvariantCulture));
+				break;
+			case "click":
+				Engine.ClickGUI(arg);
+				break;
+			case "send":
+				int at = arg.LastIndexOf(' ');
+				GameObject.Find(arg.Substring(0, at))?.SendMessage(arg.Substring(at + 1));
 				break;
 			case "wait":
 				waitUntil = Time.time + float.Parse(arg, CultureInfo.InvariantCulture);

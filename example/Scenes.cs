@@ -21,6 +21,7 @@ public static partial class Scenes
 		Engine.RegisterScene(names[Loader], Loader, BuildLoader);
 		Engine.RegisterScene(names[Credits], Credits, BuildCredits);
 		Engine.RegisterScene(names[Level], Level, BuildLevel);
+		RegisterTools();
 	}
 
 	/// <summary>The rows of data/clips/LIBRARY.txt: "name seconds [category]", or "name category" for an AudioLibrary.</summary>

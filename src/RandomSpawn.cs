@@ -7,11 +7,10 @@ public class RandomSpawn : MonoBehaviour {
 
     void Awake() {
         // Picks a random XZ point over the room collider's size, offset from the room's position.
-        // One random value scales both axes, so points fall on a diagonal line.
         var rcb = tbeRoom.GetComponent<Collider>().bounds;
         var tbesize = rcb.size;
         var sz = new Vector2(tbesize.x, tbesize.z);
-        var dif = sz * Random.value;
+        var dif = new Vector2(sz.x * Random.value, sz.y * Random.value);
         dif += new Vector2(
                   tbeRoom.transform.position.x,
                   tbeRoom.transform.position.z);
