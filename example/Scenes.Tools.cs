@@ -34,7 +34,7 @@ public static partial class Scenes
 		orbit.AddComponent<AudioTestBehaviour>();
 	}
 
-	/// <summary>A room and Blake, whose Hero only wakes here: the rest of the game is not in this scene.</summary>
+	/// <summary>A room and Blake; his Hero is unticked, so it wakes but does not start: the rest of the game is not in this scene.</summary>
 	static void BuildRandomSpawn()
 	{
 		var room = Obj("Room");

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The start's scenes built in this process (one engine: these tests run one at a time), to read the values kept on objects.</summary>
+/// <summary>The start's scenes built in this process, to read the values kept on objects; its tests share the collection "Engine".</summary>
 public static class InProcess
 {
 	public const string NoServer = "http://127.0.0.1:1/";

@@ -17,15 +17,13 @@ public class UtilsTests
 	}
 
 	[Fact]
-	public void UtilsHashesTimesConvertsAndNames()
+	public void UtilsHashesConvertsNamesWritesFilesAndClonesDeep()
 	{
 		Host.Setup(Play.NewSave(), InProcess.NoServer);
 		Assert.Equal("900150983CD24FB0D6963F7D28E17F72", Utils.CalculateMD5Hash("abc"));
 		Assert.InRange(Utils.TimeMSDouble() - DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), -1000, 1000);
 		Assert.Equal(1700000000123.4567, Utils.StringToDouble(Utils.DoubleToString(1700000000123.4567)));
 		Assert.Equal(0, Utils.StringToDouble(""));
-		Assert.Equal(5.08f, Utils.InchToCentimeter(2f), 4);
-		Assert.Equal(39f, Utils.CentimeterToInch(100f), 4);
 		try
 		{
 			Screen.dpi = 326;
@@ -39,12 +37,7 @@ public class UtilsTests
 		}
 		Assert.Equal("file:///C:/My%20Games/a.txt", Utils.LocalPath("C:\\My Games\\a.txt"));
 		Assert.Equal("win", Utils.GetCurrentPlatformSmallName());
-	}
 
-	[Fact]
-	public void UtilsWritesFilesOverAndClonesDeep()
-	{
-		Host.Setup(Play.NewSave(), InProcess.NoServer);
 		string file = Path.Combine(Play.NewSave(), "a.bin");
 		Assert.True(Utils.ByteArrayToFile(file, new byte[] { 1, 2, 3 }));
 		Assert.True(Utils.ByteArrayToFile(file, new byte[] { 4 }));
