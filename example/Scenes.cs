@@ -22,6 +22,7 @@ public static partial class Scenes
 		Engine.RegisterScene(names[Credits], Credits, BuildCredits);
 		Engine.RegisterScene(names[Level], Level, BuildLevel);
 		Engine.RegisterScene(names[End], End, BuildEnd);
+		RegisterTools();
 	}
 
 	/// <summary>The rows of data/clips/LIBRARY.txt: "name seconds [category]", or "name category [extern]" for an AudioLibrary.</summary>
