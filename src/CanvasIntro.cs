@@ -141,8 +141,9 @@ public class CanvasIntro : MonoBehaviour
                 yield return null;
             }
 
-            // The loop can exit with alpha just short of 1 on the last frame; the colour is
-            // written once more so the image is left at that last eased value.
+            // The loop can exit with alpha just short of 1 on the last frame, so the image is left
+            // fully opaque.
+            cl.a = 1f;
             logo.color = cl;
 
             if (onChange != null)

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 public class FrontEndTests : IClassFixture<Servers>
@@ -39,5 +40,27 @@ public class FrontEndTests : IClassFixture<Servers>
 		var lines = Play.Run(Play.NewSave(), throughWarnings, "--server", servers.url + "broken/");
 		Play.InOrder(lines, ": loading", "Error Downloading: menu.fr", ": failed", ": exit");
 		Assert.Equal(-1, Play.Find(lines, ": velrania"));
+	}
+}
+
+[Collection("Engine")]
+public class IntroTests : IClassFixture<Servers>
+{
+	readonly Servers servers;
+
+	public IntroTests(Servers servers)
+	{
+		this.servers = servers;
+	}
+
+	[Fact]
+	public void EachLogoIsFullyOpaqueWhenItsVoiceSpeaks()
+	{
+		var lines = InProcess.Open("Nav - Init", Play.PreparedSave(servers), servers.url + "ok/");
+		while (!lines.Exists(l => l.Contains(": velrania")) && lines.Count < 500)
+		{
+			Host.Frame();
+		}
+		Assert.Equal(1f, GameObject.Find("VelraniaLogo").GetComponent<UnityEngine.UI.Image>().color.a);
 	}
 }
