@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-	public const int ScreenDebug = 6, BenchMark = 7, AudioTest = 8, SRChange = 9, Spawn = 10, MoveCube = 11, Gui = 12;
+	public const int ScreenDebug = 7, BenchMark = 8, AudioTest = 9, SRChange = 10, Spawn = 11, MoveCube = 12, Gui = 13;
 
 	static void RegisterTools()
 	{

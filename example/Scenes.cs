@@ -11,8 +11,8 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-	public const int Init = 0, Menu = 1, Loader = 2, Credits = 3, Level = 4, End = 5;
-	static readonly string[] names = { "Nav - Init", "Nav - Menu", "Nav - SceneLoader", "Nav - Credits", "Level 1", "The End" };
+	public const int Init = 0, Menu = 1, Loader = 2, Credits = 3, Level = 4, End = 5, Language = 6;
+	static readonly string[] names = { "Nav - Init", "Nav - Menu", "Nav - SceneLoader", "Nav - Credits", "Level 1", "The End", "Nav - Language" };
 
 	public static void Register()
 	{
@@ -22,6 +22,7 @@ public static partial class Scenes
 		Engine.RegisterScene(names[Credits], Credits, BuildCredits);
 		Engine.RegisterScene(names[Level], Level, BuildLevel);
 		Engine.RegisterScene(names[End], End, BuildEnd);
+		Engine.RegisterScene(names[Language], Language, BuildLanguage);
 		RegisterTools();
 	}
 
@@ -87,8 +88,8 @@ public static partial class Scenes
 		return config;
 	}
 
-	/// <summary>Build scene 0: the game's persistent objects, and the front end that checks the bundles.</summary>
-	static void BuildInit()
+	/// <summary>The objects that every scene's file holds, and that persist once the first has woken: Blake and the GameController with its canvas.</summary>
+	static GameObject Persistent()
 	{
 		var mixer = new AudioMixer();
 		mixer.Expose("EnvironmentVolume", 0f);
@@ -154,8 +155,15 @@ public static partial class Scenes
 		game.buildConfigComponent.builds = new List<BuildDescriptor> { new BuildDescriptor { buildName = "desktop", scenes = new List<SceneDescriptor> {
 			Descriptor(Init, Menu, false), Descriptor(Menu, Level, false), Descriptor(Loader, Menu, false),
 			Descriptor(Credits, Menu, false), Descriptor(Level, End, true), Descriptor(End, Menu, true),
+			Descriptor(Language, Menu, false),
 		} } };
+		return canvas;
+	}
 
+	/// <summary>Build scene 0: the game's persistent objects, and the front end that checks the bundles.</summary>
+	static void BuildInit()
+	{
+		GameObject canvas = Persistent();
 		Config(Init, Menu, GameStates.NULL);
 		Obj("LocalServers").AddComponent<LocalServers>();
 		var front = Obj("FrontEnd");
@@ -218,6 +226,11 @@ public static partial class Scenes
 		Languages();
 		Library("menu");
 		var menu = Obj("Menu");
+		var title = Obj("Title", menu);
+		var loc = title.AddComponent<TextLoc>();
+		loc.text = title.AddComponent<Text>();
+		loc.textFR = "Menu principal";
+		loc.textEN = "Main menu";
 		var init = menu.AddComponent<ABLInit>();
 		init.bypassLangCheck = !Host.langCheck;
 		Set(init, "langdataurl", Host.server + "lang/");
@@ -240,6 +253,29 @@ public static partial class Scenes
 		Obj("ProtoEnd").AddComponent<ProtoEnd>().endClip = Clip(Table("end")[0]);
 	}
 
+	/// <summary>A scene of its own for MenuLanguageSelector, which a UI event of the scene starts.</summary>
+	static void BuildLanguage()
+	{
+		Persistent();
+		Config(Language, Menu, GameStates.Menu);
+		var go = Obj("LanguageSelector");
+		var selector = go.AddComponent<MenuLanguageSelector>();
+		selector.audioLibrary = Embedded(go, "language");
+		var clips = new Dictionary<string, AudioClip>();
+		foreach (EmbedAudioClip c in selector.audioLibrary.sounds)
+		{
+			clips[c.name] = c.audioClip;
+		}
+		selector.selection = clips["selection"];
+		selector.francais = clips["francais"];
+		selector.english = clips["english"];
+		selector.frConfirm = clips["frConfirm"];
+		selector.enConfirm = clips["enConfirm"];
+		selector.frChange = clips["frChange"];
+		selector.enChange = clips["enChange"];
+		go.AddComponent<LanguageSelectorEvent>();
+	}
+
 	static GameObject Slot(string name, GameObject parent, Vector3 position)
 	{
 		var slot = Obj(name, parent);
@@ -254,6 +290,27 @@ public static partial class Scenes
 		var logo = Obj(name, parent);
 		logo.SetActive(false);
 		return logo.AddComponent<Image>();
+	}
+}
+
+/// <summary>The UI event that starts the scene's MenuLanguageSelector, and says what it chose.</summary>
+public class LanguageSelectorEvent : MonoBehaviour
+{
+	MenuLanguageSelector selector;
+
+	void Start()
+	{
+		selector = GetComponent<MenuLanguageSelector>();
+		selector.StartWithLanguage();
+	}
+
+	void Update()
+	{
+		if (selector.done && enabled)
+		{
+			Engine.Print("language selected: " + selector.selectedLanguage);
+			enabled = false;
+		}
 	}
 }
 

@@ -5,7 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
-/// <summary>The stand-in servers of stubs/server, served on 127.0.0.1 as the README starts them; "broken/" lacks one bundle.</summary>
+/// <summary>The stand-in servers of stubs/server, served on 127.0.0.1 as the README starts them; "broken/" lacks one bundle and one spoken language name.</summary>
 public sealed class Servers : IDisposable
 {
 	public readonly string url;
@@ -22,6 +22,7 @@ public sealed class Servers : IDisposable
 		CopyTree(Path.Combine(repo, "stubs", "server"), Path.Combine(root, "ok"));
 		CopyTree(Path.Combine(repo, "stubs", "server"), Path.Combine(root, "broken"));
 		File.Delete(Path.Combine(root, "broken", "assets", "0.3", "win", "menu.fr"));
+		File.Delete(Path.Combine(root, "broken", "lang", "EN", "english.mp3"));
 		var listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();
 		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
