@@ -134,8 +134,11 @@ public static partial class Scenes
 		} };
 		game.joystickTurnSpeed = 60f;
 		game.joystickTurn = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
-		game.easyTouch = gameObject.AddComponent<EasyTouch>();
-		game.joystick = gameObject.AddComponent<ETCJoystick>();
+		var joystick = Obj("Joystick", gameObject);
+		game.easyTouch = joystick.AddComponent<EasyTouch>();
+		game.joystick = joystick.AddComponent<ETCJoystick>();
+		// The scene's own EasyTouch, that makes the gestures; GameController switches off the joystick's.
+		Obj("EasyTouch", gameObject).AddComponent<EasyTouch>();
 		var camera = Obj("Main Camera", gameObject);
 		game.cam = camera.AddComponent<Camera>();
 		game.cameraObject = camera;

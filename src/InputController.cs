@@ -266,6 +266,14 @@ public class InputController: MonoBehaviour {
 
 	void OnEnable() {
 		update = true;
+		EasyTouch.On_TouchStart += EasyTouch_On_TouchStart;
+		EasyTouch.On_TouchDown += EasyTouch_On_TouchDown;
+		EasyTouch.On_TouchUp += EasyTouch_On_TouchUp;
+		EasyTouch.On_TouchDown2Fingers += EasyTouch_On_TouchDown2Fingers;
+		EasyTouch.On_SimpleTap += EasyTouch_On_SimpleTap;
+		EasyTouch.On_DoubleTap += HandleOn_DoubleTap;
+		EasyTouch.On_PinchIn += HandleOn_PinchIn;
+		EasyTouch.On_PinchOut += HandleOn_PinchOut;
 	}
 
 	void EasyTouch_On_TouchStart (Gesture gesture) {
@@ -544,6 +552,17 @@ public class InputController: MonoBehaviour {
 		foreach(AxisAction aa in axesActions) {
 			treatInputAxis(Input.GetAxis(aa.axisName), aa.actionNameNegative, aa.actionNamePositive, aa.inverted);
 		}
+		currentOnScreenTouches = Input.touchCount;
+		if (Input.touchCount == 1 && Input.GetTouch(0).phase == TouchPhase.Began) {
+			SingleSwipeTracker st = new SingleSwipeTracker();
+			swipes.Add(st);
+			StartCoroutine(st.coroutine = SingleSwipeAnalyzer(st));
+		}
+		else if (Input.touchCount == 2 && Input.GetTouch(1).phase == TouchPhase.Began) {
+			TWoSwipeTracker st = new TWoSwipeTracker();
+			swipes.Add(st);
+			StartCoroutine(st.coroutine = TwoSwipeAnalyzer(st));
+		}
 	}
 
 	public void ClearSwipeTrackers() {
@@ -819,5 +838,13 @@ public class InputController: MonoBehaviour {
 		if (actions != null) {
 			actions.Clear();
 		}
+		EasyTouch.On_TouchStart -= EasyTouch_On_TouchStart;
+		EasyTouch.On_TouchDown -= EasyTouch_On_TouchDown;
+		EasyTouch.On_TouchUp -= EasyTouch_On_TouchUp;
+		EasyTouch.On_TouchDown2Fingers -= EasyTouch_On_TouchDown2Fingers;
+		EasyTouch.On_SimpleTap -= EasyTouch_On_SimpleTap;
+		EasyTouch.On_DoubleTap -= HandleOn_DoubleTap;
+		EasyTouch.On_PinchIn -= HandleOn_PinchIn;
+		EasyTouch.On_PinchOut -= HandleOn_PinchOut;
 	}
 }
