@@ -25,7 +25,7 @@ public static partial class Scenes
 		RegisterTools();
 	}
 
-	/// <summary>The rows of data/clips/LIBRARY.txt: "name seconds [category]", or "name category [extern]" for an AudioLibrary.</summary>
+	/// <summary>The rows of data/clips/LIBRARY.txt: "name seconds [category]", or "name category [extern|type]" for an AudioLibrary.</summary>
 	static List<string[]> Table(string library)
 	{
 		var rows = new List<string[]>();
@@ -114,9 +114,9 @@ public static partial class Scenes
 		heroScript.CombatMixGroup = new AudioMixerGroup();
 		heroScript.heroDefaultStats = new HeroStats();
 		heroScript.stepsSoundCategories = new List<StepSoundCategory> {
-			new StepSoundCategory { palier = 0, timeInterval = 0.3f, category = "run" },
+			new StepSoundCategory { palier = 0, timeInterval = 0.8f, category = "sneak" },
 			new StepSoundCategory { palier = 1, timeInterval = 0.5f, category = "walk" },
-			new StepSoundCategory { palier = 2, timeInterval = 0.8f, category = "sneak" },
+			new StepSoundCategory { palier = 2, timeInterval = 0.3f, category = "run" },
 		};
 		hero.AddComponent<Rigidbody>();
 		hero.AddComponent<BoxCollider>();
@@ -133,6 +133,7 @@ public static partial class Scenes
 		} };
 		game.joystickTurnSpeed = 60f;
 		game.joystickTurn = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		game.turnSound = Clip(Table("turn")[0]);
 		game.easyTouch = gameObject.AddComponent<EasyTouch>();
 		game.joystick = gameObject.AddComponent<ETCJoystick>();
 		var camera = Obj("Main Camera", gameObject);
@@ -148,7 +149,7 @@ public static partial class Scenes
 		game.clouds.FlatColor = Obj("FlatColor", clouds).AddComponent<RawImage>();
 		game.screenHider = Obj("ScreenHider", canvas);
 		game.defaultGameOver = Obj("GameOver", gameObject).AddComponent<GameOver>();
-		game.inputActionAllowDelay = new InputActionAllowDelay[0];
+		game.inputActionAllowDelay = new[] { new InputActionAllowDelay { name = InputActionName.PROTECT, delay = 0.5f } };
 		game.buildConfigComponent = gameObject.AddComponent<BuildConfig>();
 		game.buildConfigComponent.setup = true;
 		game.buildConfigComponent.builds = new List<BuildDescriptor> { new BuildDescriptor { buildName = "desktop", scenes = new List<SceneDescriptor> {
@@ -200,8 +201,9 @@ public static partial class Scenes
 		{
 			var sound = new Sound { description = new SoundDescription(row[0], "Audio/", "Assets/Resources/Audio/" + row[0] + ".wav", ".wav"), m_clip = new ExternAudioClip { m_defaultAudioClipPath = "Audio/" + row[0] + ".wav" } };
 			sound.description.category = row[1];
+			sound.description.type = row.Length > 2 && row[2] != "extern" ? row[2] : "";
 			sound.description.m_defaultVolume = new ExternFloat { m_fixedValue = 1f };
-			if (row.Length > 2)
+			if (row.Length > 2 && row[2] == "extern")
 			{
 				Set(sound.m_clip, "m_extern", true);
 				Set(sound.m_clip, "m_externDataKey", row[0]);

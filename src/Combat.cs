@@ -36,7 +36,7 @@ public class Combat : GameState {
 		base.Initialize ();
 
 		game.input.SetupBlakeControls();
-		game.StopControl ();
+		game.StopControl (false);
 
 		Louise.current.currentState = Louise.States.Idle;
 		// Balanced by the decrement in Destroy.

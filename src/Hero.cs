@@ -253,6 +253,7 @@ public class Hero : MonoBehaviour {
 
         // Takes the mixer's starting GameVolume as the level that MasterFade restores to.
         masterMix.GetFloat("GameVolume" , out StartMasterVolume);
+        SetupDefaultMixValues();
 
         slots = new List<HeroCombatSlot>();
 		// The order is NORTH, EAST, SOUTH, WEST, so slot1 to slot4 and the list indexes follow

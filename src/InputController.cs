@@ -94,9 +94,7 @@ public class InputController: MonoBehaviour {
 			}
 			else if (Array.IndexOf(namesCanCoexist, name) > -1) {
 				foreach(InputAction ia in actions) {
-					// This tests the requested name rather than ia.name, so any non-empty list
-					// returns true for names that can coexist.
-					if (Array.IndexOf(namesCanCoexist, name) > -1) {
+					if (Array.IndexOf(namesCanCoexist, ia.name) > -1) {
 						return true;
 					}
 				}
