@@ -173,9 +173,8 @@ public class Combat : GameState {
 			soundNameSuffix = "_front";
 		}
 		else if (input.justDid(InputActionName.ATTACK_BEHIND) != null) {
-			// Behind uses the front slot and NORTH, so only the sound suffix differs.
-			slot = Hero.current.slot1;
-			dir = CombatDirection.NORTH;
+			slot = Hero.current.slot3;
+			dir = CombatDirection.SOUTH;
 			soundNameSuffix = "_rear";
 		}
 		else {
