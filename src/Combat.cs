@@ -36,7 +36,7 @@ public class Combat : GameState {
 		base.Initialize ();
 
 		game.input.SetupBlakeControls();
-		game.StopControl ();
+		game.StopControl (false);
 
 		Louise.current.currentState = Louise.States.Idle;
 		// Balanced by the decrement in Destroy.
@@ -173,9 +173,8 @@ public class Combat : GameState {
 			soundNameSuffix = "_front";
 		}
 		else if (input.justDid(InputActionName.ATTACK_BEHIND) != null) {
-			// Behind uses the front slot and NORTH, so only the sound suffix differs.
-			slot = Hero.current.slot1;
-			dir = CombatDirection.NORTH;
+			slot = Hero.current.slot3;
+			dir = CombatDirection.SOUTH;
 			soundNameSuffix = "_rear";
 		}
 		else {
