@@ -84,7 +84,7 @@ public static class Host
 	static void Touches(string[] w)
 	{
 		Vector2 center = new Vector2(Screen.width / 2, Screen.height / 2);
-		float step = w.Length > 2 && w[2] == "slow" ? 10f : 60f;
+		float step = w.Length > 2 && w[2] == "slow" ? 5f : 60f;
 		Vector2 dir = w.Length < 2 ? Vector2.zero : w[1] == "up" ? Vector2.up : w[1] == "down" ? Vector2.up * -1f : w[1] == "left" ? Vector2.right * -1f : Vector2.right;
 		Vector2 apart = Vector2.right * (w.Length > 1 && w[1] == "in" ? -1f : 1f);
 		switch (w[0])

@@ -21,6 +21,14 @@ public static class Play
 
 	static string prepared;
 
+	/// <summary>These commands after the given ones.</summary>
+	public static string[] Concat(this string[] first, params string[] then)
+	{
+		var all = new List<string>(first);
+		all.AddRange(then);
+		return all.ToArray();
+	}
+
 	/// <summary>A save folder in which a first start has already downloaded the bundles and heard the menu's instructions.</summary>
 	public static string PreparedSave(Servers servers)
 	{
