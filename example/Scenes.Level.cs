@@ -7,6 +7,7 @@ public static partial class Scenes
 	static void BuildLevel()
 	{
 		Config(Level, Menu, GameStates.Explore);
+		Languages();
 		Library("level");
 		var spawn = Obj("SpawnPoint");
 		spawn.transform.rotation = Quaternion.Euler(0, 90, 0);

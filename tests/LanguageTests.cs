@@ -22,6 +22,9 @@ public class LanguageTests : IClassFixture<Servers>
 		lines = Play.Run(save, new[] { "wait 40" }, "--server", servers.url + "ok/");
 		Play.InOrder(lines, "missing file : menu.en", ": loading", "event lang using EN", "using lang en", ": bienvenue_en");
 		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(save, "assetbundles", "0.3", "menu.en")));
+
+		lines = Play.Run(save, Play.ToLevel.Concat("wait 4"), "--server", servers.url + "ok/");
+		Play.InOrder(lines, "state change to Explore", "Mouth: louise_gauche_NM_en");
 	}
 
 	[Fact]

@@ -77,7 +77,7 @@ public class LevelTests : IClassFixture<Servers>
 		var lines = InLevel(servers, "wait 4");
 		int explore = Play.Find(lines, "state change to Explore");
 		int call = Play.Find(lines, "sound Mouth: ", explore);
-		Assert.True(explore > 0 && call > explore && lines[call].Contains(": louise_gauche_NM "), string.Join("\n", lines));
+		Assert.True(explore > 0 && call > explore && lines[call].Contains(": louise_gauche_NM_fr "), string.Join("\n", lines));
 		Assert.InRange(Time(lines, call) - Time(lines, explore), 3f, 5.1f);
 	}
 
@@ -86,7 +86,7 @@ public class LevelTests : IClassFixture<Servers>
 	{
 		var lines = InLevel(servers, "axis Vertical 1", "wait 14", "axis Vertical 0", "wait 3", "tap Action 2", "wait 7");
 		string all = string.Join("\n", lines);
-		int go = Play.Find(lines, ": louise_letsgo (vol");
+		int go = Play.Find(lines, ": louise_letsgo_fr (vol");
 		int walk = Play.Find(lines, "sound Louise: louise_step", go);
 		int stealth = Play.Find(lines, ": louise_letsgo_SM", walk);
 		int obstacle = Play.Find(lines, "Waiting for obstacle to unlock", stealth);
