@@ -40,10 +40,12 @@ public static partial class Scenes
 		var moves = fight.AddComponent<EnemyCombatSequence>();
 		moves.activeCombatSequenceList = new List<EnemyCombatSequenceItem> { Step(CombatSequenceStepType.INTRO), Step(CombatSequenceStepType.WATCHFUL), Step(CombatSequenceStepType.ARM), Step(CombatSequenceStepType.ATTACK) };
 		moves.reactionList = new List<EnemyCombatSequenceItem> { Step(CombatSequenceStepType.HURT), Step(CombatSequenceStepType.DIE), Step(CombatSequenceStepType.PROTECTED), Step(CombatSequenceStepType.PUSHBACK), Step(CombatSequenceStepType.RIPOSTE) };
+		var brute = Enemy(fight, "brute", 10, 100);
+		brute.data.stats.bIsUnblockable = true;
 		var queue = fight.AddComponent<EnemyCombatQueue>();
 		queue.elements = new List<EnemyCombatQueueElement> {
 			new EnemyCombatQueueElement { name = "guard", direction = CombatDirection.NORTH, definition = Enemy(fight, "guard", 20, 0), sequence = moves, repeat = 1 },
-			new EnemyCombatQueueElement { name = "brute", direction = CombatDirection.SOUTH, definition = Enemy(fight, "brute", 10, 100), sequence = moves },
+			new EnemyCombatQueueElement { name = "brute", direction = CombatDirection.SOUTH, definition = brute, sequence = moves },
 		};
 		var area = Box("CombatArea", new Vector3(-6, 1.8f, 0), new Vector3(3, 4, 6), true).AddComponent<EventArea>();
 		area.combatQueue = queue;
