@@ -14,5 +14,6 @@ public static partial class Scenes
 		mouth.AddComponent<AudioGameObject>();
 		louise.AddComponent<AudioSource>();
 		louise.AddComponent<Louise>();
+		StoryObjects();
 	}
 }

@@ -124,9 +124,7 @@ public class DialogueSequence : MonoBehaviour
 
     void OnDestroy()
     {
-        // This test is on louiseCanTalk, unlike StopDialogue and the sequencer end, which test
-        // !louiseCanTalk.
-        if (louiseCanTalk && !isDone && Louise.current)
+        if (!louiseCanTalk && !isDone && Louise.current)
         {
             Louise.current.stateLock--;
         }

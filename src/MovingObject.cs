@@ -78,9 +78,7 @@ public class MovingObject : MonoBehaviour {
                 transform.position = Vector3.Lerp(transform.position, wpdata.to, 0.85f);
                 yield return null;
             }
-            // Passes null, so wpdata is not refreshed here and the snap uses the last sampled
-            // point.
-            waypoints.GetPositionAtTime(1f, null);
+            waypoints.GetPositionAtTime(1f, wpdata);
             transform.position = wpdata.to;
 
             if(type == MovementType.YOYO) {
@@ -98,7 +96,7 @@ public class MovingObject : MonoBehaviour {
                     transform.position = Vector3.Lerp(transform.position, wpdata.to, 0.85f);
                     yield return null;
                 }
-                waypoints.GetPositionAtTime(0f, null);
+                waypoints.GetPositionAtTime(0f, wpdata);
                 transform.position = wpdata.to;
             }
             yield return null;

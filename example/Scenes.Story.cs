@@ -1,0 +1,120 @@
+// The level's story and danger objects, along Blake's way from the origin.
+using System.Collections.Generic;
+using TBE_3DCore;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	/// <summary>The way Blake goes along z when he walks with Vertical 1 (2 units a second).</summary>
+	const float Ahead = 1f;
+
+	/// <summary>Issue 7: a dialogue on scene start, a trigger ahead that stops it through a checkpoint, then a cinematic; ambient sounds around.</summary>
+	static void StoryObjects()
+	{
+		Obj("MenuVoice");
+		Obj("CinemaFader");
+		Obj("LevelStart").AddComponent<GameEventCheckpoint>().checkPointName = "level start";
+
+		var gate = Obj("Gate").AddComponent<CheckPoint>();
+		gate.checkPointName = "gate";
+
+		var dialogue = Obj("Dialogue");
+		dialogue.AddComponent<AudioSource>();
+		var seq = dialogue.AddComponent<DialogueSequence>();
+		seq.startOnAwake = true;
+		seq.loopSequence = true;
+		seq.postDelay = 1f;
+		seq.stopUsingCheckpoint = true;
+		seq.checkpointStop = gate;
+		seq.dseq = new List<DialogueSequenceItem> { Line("dlg_menu", GameObject.Find("MenuVoice"), 0f), Line("dlg_cine", GameObject.Find("CinemaFader"), 0f), Line("dlg_self", dialogue, 0f), Line("dlg_blake", null, 0.5f) };
+		dialogue.AddComponent<DisableOnCheckpoint>().checkpoint = gate;
+
+		var done = Obj("Done").AddComponent<CheckPoint>();
+		done.checkPointName = "done";
+		done.component = seq;
+		done.propertyName = "isDone";
+		done.checkForComponentValue = true;
+
+		var gravel = Box(Obj("Gravel"), new Vector3(0, 0, 2 * Ahead), new Vector3(4, 4, 6));
+		var area = gravel.AddComponent<RandomSoundArea>();
+		area.colliderNames = new[] { "Blake" };
+		area.soundCategory = "gravel";
+		area.stepDistance = 1f;
+		gravel.AddComponent<EnableOnCheckpoint>().checkpoint = gate;
+
+		var stream = Obj("Stream");
+		stream.transform.position = new Vector3(3, 0, 0);
+		stream.AddComponent<AudioSource>().loop = true;
+		stream.AddComponent<TBE_Filter>();
+		var streamSound = stream.AddComponent<AudioGameObject>();
+		streamSound.audioClip = Extern("stream");
+		streamSound.environmental = false;
+		streamSound.disableByDistance = true;
+		streamSound.fade = true;
+
+		var cart = Obj("Cart");
+		cart.AddComponent<AudioSource>();
+		var mover = cart.AddComponent<MovingObject>();
+		mover.type = MovingObject.MovementType.YOYO;
+		mover.duration = 1.25f;
+		mover.repeat = 1;
+		mover.startOnAwake = false;
+		mover.waypoints = Obj("CartPath", cart).AddComponent<Waypoints>();
+		mover.waypoints.waypoints = new List<WayPointItem> { Point(mover.waypoints, new Vector3(-4, 0, 4 * Ahead)), Point(mover.waypoints, new Vector3(4, 0, 4 * Ahead)) };
+
+		var rock = Obj("Rock");
+		rock.transform.position = new Vector3(-3, 0, 12 * Ahead);
+		rock.AddComponent<Rigidbody>();
+		rock.AddComponent<RollingRock>().rollTorque = 1f;
+
+		var trigger = Box(Obj("Trigger"), new Vector3(0, 0, 4 * Ahead), new Vector3(4, 4, 1)).AddComponent<ABLEventTrigger>();
+		trigger.triggerOnce = false;
+		trigger.triggers = new List<string> { "Blake" };
+		trigger.triggerItems = new List<ABLEventTriggerItem> { Item(cart, ABLEventTriggerItemType.PlayLoopStopAudioObject, 0f, "cart_roll"), Item(cart, ABLEventTriggerItemType.StartMoveObject, 0f, null), Item(gate.gameObject, ABLEventTriggerItemType.ActivateCheckpoint, 0.5f, null) };
+
+		var cinematic = Box(Obj("Cinematic"), new Vector3(0, 0, 10 * Ahead), new Vector3(4, 4, 1));
+		var cine = cinematic.AddComponent<CinematicTrigger>();
+		cine.triggerGONames = new[] { "Blake" };
+		cine.soundName = "cine_forest";
+		cine.soundVolume = 1f;
+		cine.startDelay = 0.5f;
+		cine.afterDelay = 0.5f;
+		cine.durationOffset = -0.5f;
+		cine.envFadeOut = 0.5f;
+		cine.envFadeIn = 0.5f;
+		cinematic.AddComponent<CheckPointEnd>().checkpoints = new CheckPoint[] { gate, done };
+	}
+
+	static GameObject Box(GameObject go, Vector3 position, Vector3 size)
+	{
+		go.transform.position = position;
+		var box = go.AddComponent<BoxCollider>();
+		box.size = size;
+		box.isTrigger = true;
+		return go;
+	}
+
+	static ExternAudioClip Extern(string clip)
+	{
+		return new ExternAudioClip { m_defaultAudioClipPath = "Audio/" + clip + ".wav" };
+	}
+
+	static DialogueSequenceItem Line(string clip, GameObject target, float delay)
+	{
+		return new DialogueSequenceItem { name = clip, m_audioClip = Extern(clip), targetSource = target, m_delay = new ExternFloat { m_fixedValue = delay } };
+	}
+
+	static ABLEventTriggerItem Item(GameObject target, ABLEventTriggerItemType type, float delay, string clip)
+	{
+		return new ABLEventTriggerItem { gameobject = target, triggerType = type, m_delay = new ExternFloat { m_fixedValue = delay }, m_forceClip = clip == null ? null : Extern(clip) };
+	}
+
+	static WayPointItem Point(Waypoints path, Vector3 position)
+	{
+		var point = Obj("Point", path.gameObject);
+		point.transform.position = position;
+		var item = new WayPointItem { waypointObject = point, wp = point.AddComponent<WayPoint>(), data = new WayPointNodeData() };
+		item.wp.wpi = item;
+		return item;
+	}
+}
