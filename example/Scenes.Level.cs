@@ -15,5 +15,6 @@ public static partial class Scenes
 		louise.AddComponent<AudioSource>();
 		louise.AddComponent<Louise>();
 		StoryObjects();
+		DangerObjects();
 	}
 }

@@ -85,6 +85,60 @@ public static partial class Scenes
 		cinematic.AddComponent<CheckPointEnd>().checkpoints = new CheckPoint[] { gate, done };
 	}
 
+	/// <summary>Issue 8, behind the spawn (Blake backs off at 1 unit a second): thorns, then a rockfall, then a runner.</summary>
+	static void DangerObjects()
+	{
+		var fall = Obj("FallStart").AddComponent<CheckPoint>();
+		var run = Obj("RunStart").AddComponent<CheckPoint>();
+
+		var thorns = Box(Obj("Thorns"), new Vector3(0, 0, -2.25f * Ahead), new Vector3(4, 4, 0.5f)).AddComponent<HurtArea>();
+		thorns.areaName = "Thorns";
+		thorns.hpLostPerTick = 40;
+		thorns.tickTime = 1.5f;
+		thorns.endCheckpoint = fall;
+		thorns.disableOnExit = true;
+
+		var rockfall = Box(Obj("Rockfall"), new Vector3(0, 0, -3.75f * Ahead), new Vector3(4, 4, 0.5f));
+		rockfall.AddComponent<AudioSource>();
+		var falling = rockfall.AddComponent<FallingObstacleArea>();
+		falling.areaName = "Rockfall";
+		falling.obstacleStats = new EnemyStats { attack = 150 };
+		falling.startSoundCategory = "rockfall";
+		falling.audioGameObject = rockfall.AddComponent<AudioGameObject>();
+		falling.startFallCheckpoint = fall;
+		falling.endFallCheckpoint = run;
+		falling.timeTillDrop = 2f;
+
+		var runner = Obj("Runner").AddComponent<Runner>();
+		runner.transform.position = new Vector3(0, 0, -20 * Ahead);
+		runner.startCheckpoint = run;
+		runner.runningSoundCategory = "run";
+		runner.swipeSoundCategory = "swipe";
+		runner.jumpSoundCategory = "jump";
+		runner.landSoundCategory = "land";
+		runner.warningSoundCategory = "run_warning";
+		runner.obstacleSoundCategory = "obstacle";
+		runner.instructionsCategoryLeft = "cue_left";
+		runner.instructionsCategoryRight = "cue_right";
+		runner.instructionsCategoryJump = "cue_jump";
+		runner.randomEnvSounds = "run_env";
+		runner.container = runner.railContainer = Obj("RunContainer");
+		runner.sourceSteps = Source("RunSteps");
+		runner.sourceInstructions = Source("RunCues");
+		runner.sourceEnvSound = Source("RunEnv");
+		runner.sourceObstacleSound = Source("RunObstacle");
+		runner.enableJump = true;
+		runner.speed = 2f;
+		runner.obstacles = new List<RunnerWaypoint> { new RunnerWaypoint(), new RunnerWaypoint { delay = 3f, obstacleCenter = true }, new RunnerWaypoint { delay = 3f, obstacleLeft = true, obstacleCenter = true, obstacleRight = true, canJump = true }, new RunnerWaypoint { delay = 2f } };
+	}
+
+	static AudioGameObject Source(string name)
+	{
+		var go = Obj(name);
+		go.AddComponent<AudioSource>();
+		return go.AddComponent<AudioGameObject>();
+	}
+
 	static GameObject Box(GameObject go, Vector3 position, Vector3 size)
 	{
 		go.transform.position = position;

@@ -79,6 +79,7 @@ public class Runner : MonoBehaviour
   {
 		game = GameController.current;
     current = this;
+    h = Hero.current;
 		if (startCheckpoint != null)
 		{
       startCheckpoint.RegisterGameObject(gameObject);
@@ -619,9 +620,9 @@ public class Runner : MonoBehaviour
 
     while (true) {
       if (Time.time > lastRandPlay + currentRandInterval) {
-        // Random direction on the horizontal plane; the radius multiplies by an extra random
-        // value, so it can fall below minEnvSoundRadius.
-        StartCoroutine (playSoundAtPosition (AudioManager.instance.getRandomSoundByCategory(randomEnvSounds), container.transform.position, Quaternion.AngleAxis (UnityEngine.Random.value * 360, Vector3.up) * Vector3.right * (UnityEngine.Random.value * ((maxEnvSoundRadius - minEnvSoundRadius) * UnityEngine.Random.value + minEnvSoundRadius)), sourceEnvSound));
+        // Random direction on the horizontal plane, at a radius between minEnvSoundRadius and
+        // maxEnvSoundRadius.
+        StartCoroutine (playSoundAtPosition (AudioManager.instance.getRandomSoundByCategory(randomEnvSounds), container.transform.position, Quaternion.AngleAxis (UnityEngine.Random.value * 360, Vector3.up) * Vector3.right * ((maxEnvSoundRadius - minEnvSoundRadius) * UnityEngine.Random.value + minEnvSoundRadius), sourceEnvSound));
         lastRandPlay = Time.time;
         currentRandInterval = (maxRandInterval - minRandInterval) * UnityEngine.Random.value + minRandInterval;
       }
