@@ -49,6 +49,8 @@ public static partial class Scenes
 		area.combatQueue = queue;
 		area.forceCombatTriggerDelay = 2f;
 		area.forceCombatSound = "combat_alert";
+		StoryObjects();
+		DangerObjects();
 	}
 
 	static GameObject Box(string name, Vector3 position, Vector3 size, bool trigger)
