@@ -1,14 +1,15 @@
-// The level's story and danger objects, along Blake's way from the origin.
+// The level's story and danger objects, along Blake's way from the origin: east into the event trigger and the RedirectN wall,
+// then north of it (story) or back south of it (danger); Louise's route is at x 0 and the combat area west.
 using System.Collections.Generic;
 using TBE_3DCore;
 using UnityEngine;
 
 public static partial class Scenes
 {
-	/// <summary>The way Blake goes along z when he walks with Vertical 1 (2 units a second).</summary>
+	/// <summary>The way Blake goes along z once the RedirectN wall has turned him north, at x 2 (2 units a second with Vertical 1).</summary>
 	const float Ahead = 1f;
 
-	/// <summary>Issue 7: a dialogue on scene start, a trigger ahead that stops it through a checkpoint, then a cinematic; ambient sounds around.</summary>
+	/// <summary>Issue 7: a dialogue on scene start, a trigger east of the spawn that stops it through a checkpoint, then a cinematic north of the wall; ambient sounds around.</summary>
 	static void StoryObjects()
 	{
 		Obj("MenuVoice");
@@ -67,12 +68,12 @@ public static partial class Scenes
 		rock.AddComponent<Rigidbody>();
 		rock.AddComponent<RollingRock>().rollTorque = 1f;
 
-		var trigger = Box(Obj("Trigger"), new Vector3(0, 0, 4 * Ahead), new Vector3(4, 4, 1)).AddComponent<ABLEventTrigger>();
+		var trigger = Box(Obj("Trigger"), new Vector3(1.5f, 0, 0), new Vector3(1, 4, 4)).AddComponent<ABLEventTrigger>();
 		trigger.triggerOnce = false;
 		trigger.triggers = new List<string> { "Blake" };
 		trigger.triggerItems = new List<ABLEventTriggerItem> { Item(cart, ABLEventTriggerItemType.PlayLoopStopAudioObject, 0f, "cart_roll"), Item(cart, ABLEventTriggerItemType.StartMoveObject, 0f, null), Item(gate.gameObject, ABLEventTriggerItemType.ActivateCheckpoint, 0.5f, null) };
 
-		var cinematic = Box(Obj("Cinematic"), new Vector3(0, 0, 10 * Ahead), new Vector3(4, 4, 1));
+		var cinematic = Box(Obj("Cinematic"), new Vector3(2, 0, 10 * Ahead), new Vector3(4, 4, 1));
 		var cine = cinematic.AddComponent<CinematicTrigger>();
 		cine.triggerGONames = new[] { "Blake" };
 		cine.soundName = "cine_forest";
@@ -85,20 +86,20 @@ public static partial class Scenes
 		cinematic.AddComponent<CheckPointEnd>().checkpoints = new CheckPoint[] { gate, done };
 	}
 
-	/// <summary>Issue 8, behind the spawn (Blake backs off at 1 unit a second): thorns, then a rockfall, then a runner.</summary>
+	/// <summary>Issue 8, south of the wall (Blake, turned north by it, backs off at 1 unit a second): thorns, then a rockfall, then a runner.</summary>
 	static void DangerObjects()
 	{
 		var fall = Obj("FallStart").AddComponent<CheckPoint>();
 		var run = Obj("RunStart").AddComponent<CheckPoint>();
 
-		var thorns = Box(Obj("Thorns"), new Vector3(0, 0, -2.25f * Ahead), new Vector3(4, 4, 0.5f)).AddComponent<HurtArea>();
+		var thorns = Box(Obj("Thorns"), new Vector3(2, 0, -2.25f * Ahead), new Vector3(4, 4, 0.5f)).AddComponent<HurtArea>();
 		thorns.areaName = "Thorns";
 		thorns.hpLostPerTick = 40;
 		thorns.tickTime = 1.5f;
 		thorns.endCheckpoint = fall;
 		thorns.disableOnExit = true;
 
-		var rockfall = Box(Obj("Rockfall"), new Vector3(0, 0, -3.75f * Ahead), new Vector3(4, 4, 0.5f));
+		var rockfall = Box(Obj("Rockfall"), new Vector3(2, 0, -3.75f * Ahead), new Vector3(4, 4, 0.5f));
 		rockfall.AddComponent<AudioSource>();
 		var falling = rockfall.AddComponent<FallingObstacleArea>();
 		falling.areaName = "Rockfall";

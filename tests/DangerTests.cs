@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static Check;
 
-/// <summary>Issue 8 through the example's level: Blake backs off (Vertical -1, 1 unit a second) into the thorns (1.5 s), out of them into the rockfall (3 s) and out of it (4.5 s); the runner starts 2 s after the rockfall's warning.</summary>
+/// <summary>Issue 8 through the example's level: Blake walks east into the RedirectN wall (1 s), which turns him north, then backs off south (Vertical -1, 1 unit a second) into the thorns (1.5 s), out of them into the rockfall (3 s) and out of it (4.5 s); the runner starts 2 s after the rockfall's warning.</summary>
 public class DangerTests : IClassFixture<Servers>
 {
 	readonly Servers servers;
@@ -15,9 +15,12 @@ public class DangerTests : IClassFixture<Servers>
 		this.servers = servers;
 	}
 
+	/// <summary>From the spawn (facing east) into the RedirectN wall, which leaves Blake at x 2 facing north.</summary>
+	public static readonly string[] ToTheWall = { "axis Vertical 1", "wait 1", "axis Vertical 0" };
+
 	List<string> Walk(params string[] commands)
 	{
-		return Play.Run(Play.PreparedSave(servers), Play.ToLevel.Concat(commands).ToArray(), "--server", servers.url + "ok/");
+		return Play.Run(Play.PreparedSave(servers), Play.ToLevel.Concat(ToTheWall).Concat(commands).ToArray(), "--server", servers.url + "ok/");
 	}
 
 	[Fact]
@@ -78,7 +81,7 @@ public class DangerRuleTests : IClassFixture<Servers>
 	/// <summary>Stays in the rockfall, which hits once (the thorns would go on hurting through the longer game over).</summary>
 	static List<string> DieInTheRockfall(List<string> lines)
 	{
-		Host.Run("axis Vertical -1", "wait 3.5", "axis Vertical 0", "wait 15");
+		Host.Run(DangerTests.ToTheWall.Concat("axis Vertical -1", "wait 3.5", "axis Vertical 0", "wait 15"));
 		return lines;
 	}
 
@@ -154,7 +157,7 @@ public class DangerRuleTests : IClassFixture<Servers>
 		runner.obstacles[1].obstacleCenter = false;
 		runner.obstacles[1].obstacleRight = true;
 		runner.obstacles[2].obstacleCenter = runner.obstacles[2].obstacleRight = false;
-		Host.Run("axis Vertical -1", "wait 6", "axis Vertical 0", "wait 8.3", "axis Horizontal -1", "wait 0.1", "axis Horizontal 0", "wait 4");
+		Host.Run(DangerTests.ToTheWall.Concat("axis Vertical -1", "wait 6", "axis Vertical 0", "wait 8.3", "axis Horizontal -1", "wait 0.1", "axis Horizontal 0", "wait 4"));
 		Assert.Equal(-1, Play.Find(lines, "RunCues: cue_"));
 		Play.InOrder(lines, "RunSteps: run_steps", "RunObstacle: obstacle_1", "Feet: swipe_1", "ReceiveHit", "state change to Explore");
 	}
@@ -166,7 +169,7 @@ public class DangerRuleTests : IClassFixture<Servers>
 		Transform env = GameObject.Find("RunEnv").transform, container = GameObject.Find("RunContainer").transform;
 		var distances = new List<float>();
 		Vector3 last = env.position;
-		Host.Run("axis Vertical -1", "wait 6", "axis Vertical 0");
+		Host.Run(DangerTests.ToTheWall.Concat("axis Vertical -1", "wait 6", "axis Vertical 0"));
 		InProcess.Frames(8, () => {
 			if (env.position != last)
 			{

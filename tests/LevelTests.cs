@@ -74,11 +74,12 @@ public class LevelTests : IClassFixture<Servers>
 	[Fact]
 	public void TheSpawnPointTurnsBlakeEastSoLouiseIsOnHisLeft()
 	{
-		var lines = InLevel(servers, "wait 4");
-		int explore = Play.Find(lines, "state change to Explore");
-		int call = Play.Find(lines, "sound Mouth: ", explore);
-		Assert.True(explore > 0 && call > explore && lines[call].Contains(": louise_gauche_NM "), string.Join("\n", lines));
-		Assert.InRange(Time(lines, call) - Time(lines, explore), 3f, 5.1f);
+		// Louise is silent until a step east into the story's trigger opens its gate, which stops the opening dialogue.
+		var lines = InLevel(servers, "axis Vertical 1", "wait 0.5", "axis Vertical 0", "wait 6");
+		int free = Play.Find(lines, "Gate (CheckPoint) is done.");
+		int call = Play.Find(lines, "sound Mouth: ", free);
+		Assert.True(free > 0 && call > free && lines[call].Contains(": louise_gauche_NM "), string.Join("\n", lines));
+		Assert.InRange(Time(lines, call) - Time(lines, free), 3f, 5.1f);
 	}
 
 	[Fact]
@@ -98,7 +99,7 @@ public class LevelTests : IClassFixture<Servers>
 	[Fact]
 	public void LouiseSaysWhereSheIsFromBlakesSideAndFromBehind()
 	{
-		var lines = InLevel(servers, "tap Action", "wait 2", "tap Action 2", "wait 0.5", "tap Action 2", "axis Horizontal 1", "wait 0.78", "axis Horizontal 0", "tap Action", "wait 2");
+		var lines = InLevel(servers, "axis Vertical 1", "wait 0.5", "axis Vertical 0", "wait 0.5", "tap Action", "wait 2", "tap Action 2", "wait 0.5", "tap Action 2", "axis Horizontal 1", "wait 0.78", "axis Horizontal 0", "tap Action", "wait 2");
 		int side = Play.Find(lines, ": louise_gauche_NM");
 		Assert.True(side > 0 && Play.Find(lines, ": louise_derriere_NM", side) > side, string.Join("\n", lines));
 	}

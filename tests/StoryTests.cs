@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static Check;
 
-/// <summary>Issue 7 through the example's level: Blake walks with Vertical 1 from the spawn into the trigger (1.6 s), then the cinematic (4.6 s).</summary>
+/// <summary>Issue 7 through the example's level: Blake walks with Vertical 1 from the spawn east into the trigger (0.25 s), into the RedirectN wall (1 s), which turns him north, then into the cinematic (5.5 s).</summary>
 public class StoryTests : IClassFixture<Servers>
 {
 	readonly Servers servers;
@@ -56,7 +56,7 @@ public class StoryTests : IClassFixture<Servers>
 	[Fact]
 	public void TheEventTriggerRunsItsItemsOnceWithoutRetrigger()
 	{
-		var lines = Walk("axis Vertical 1", "wait 2", "axis Vertical -1", "wait 2", "axis Vertical 1", "wait 1", "axis Vertical 0", "wait 1");
+		var lines = Walk("axis Vertical 1", "wait 0.5", "axis Vertical -1", "wait 1.5", "axis Vertical 1", "wait 1", "axis Vertical 0", "wait 1");
 		int roll = Play.Find(lines, "sound Cart: cart_roll (vol 1) loop");
 		Play.InOrder(lines, "sound Cart: cart_roll (vol 1) loop", "Gate (CheckPoint) is done.");
 		Near(0.5f, T(lines[Play.Find(lines, "Gate (CheckPoint) is done.")]) - T(lines[roll]));
@@ -145,7 +145,7 @@ public class StoryRuleTests : IClassFixture<Servers>
 		Transform blake = Hero.current.transform;
 		for (int i = 0; i < 3; i++)
 		{
-			blake.position = new Vector3(0, 1.8f, 4);
+			blake.position = new Vector3(1.5f, 1.8f, 0);
 			InProcess.Frames(0.2f);
 			blake.position = new Vector3(0, 1.8f, 0);
 			InProcess.Frames(0.2f);
