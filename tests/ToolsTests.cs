@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,6 +19,29 @@ public static class InProcess
 		Engine.LoadScene(scene);
 		Host.Frame();
 		return lines;
+	}
+
+	public static List<string> Level(Servers servers)
+	{
+		var lines = new List<string>();
+		Engine.Output = l => lines.Add(Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " " + l);
+		Host.Setup(Play.PreparedSave(servers), servers.url + "ok/");
+		Engine.LoadScene("Nav - Init");
+		Host.Run(Play.ToLevel);
+		return lines;
+	}
+
+	public static void Frames(float seconds, Action each = null)
+	{
+		float end = Time.time + seconds;
+		while (Time.time < end)
+		{
+			Host.Frame();
+			if (each != null)
+			{
+				each();
+			}
+		}
 	}
 }
 
