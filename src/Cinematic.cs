@@ -39,7 +39,7 @@ public class Cinematic : GameState {
 
 	public override void Initialize ()
 	{		
-		game.StopControl();
+		game.StopControl(false);
 
 		// forceStop clears doNextCinematic, so entering this state returns straight to backState.
 		if (!doNextCinematic) {

@@ -29,6 +29,10 @@ public class StoryTests : IClassFixture<Servers>
 		// 0.5 s fade, 0.5 s startDelay; the 3 s clip less 0.5, then 0.5 s afterDelay and 0.5 s fade.
 		Near(1f, T(lines[Play.Find(lines, "BlakeAudio: cine_forest")]) - T(lines[Play.Find(lines, "cine_intro")]));
 		Near(3.6f, T(lines[Play.Find(lines, "cine_outro")]) - T(lines[Play.Find(lines, "BlakeAudio: cine_forest")]));
+
+		lines = Walk("axis Vertical 1", "wait 6", "axis Vertical 0", "wait 1", "tap RetourMenu", "wait 3");
+		Play.InOrder(lines, "state change to Cinematic", "BlakeAudio: cine_intro", "loading scene Nav - Menu");
+		Assert.Equal(-1, Play.Find(lines, "cine_outro"));
 	}
 
 	[Fact]
