@@ -52,6 +52,7 @@ public static partial class Scenes
 		streamSound.environmental = false;
 		streamSound.disableByDistance = true;
 		streamSound.fade = true;
+		streamSound.sqrDisableDistance = 25f;
 
 		var cart = Obj("Cart");
 		cart.AddComponent<AudioSource>();
@@ -86,7 +87,7 @@ public static partial class Scenes
 		cinematic.AddComponent<CheckPointEnd>().checkpoints = new CheckPoint[] { gate, done };
 	}
 
-	/// <summary>Issue 8, south of the wall (Blake, turned north by it, backs off at 1 unit a second): thorns, then a rockfall, then a runner.</summary>
+	/// <summary>Issue 8, south of the wall (Blake, turned north by it, backs off at 1 unit a second): thorns, then a rockfall, then a runner from z -30 to -14; a step north from its end, the dock starts a boat at x 10.</summary>
 	static void DangerObjects()
 	{
 		var fall = Obj("FallStart").AddComponent<CheckPoint>();
@@ -111,7 +112,7 @@ public static partial class Scenes
 		falling.timeTillDrop = 2f;
 
 		var runner = Obj("Runner").AddComponent<Runner>();
-		runner.transform.position = new Vector3(0, 0, -20 * Ahead);
+		runner.transform.position = new Vector3(0, 0, -30 * Ahead);
 		runner.startCheckpoint = run;
 		runner.runningSoundCategory = "run";
 		runner.swipeSoundCategory = "swipe";
@@ -128,9 +129,28 @@ public static partial class Scenes
 		runner.sourceInstructions = Source("RunCues");
 		runner.sourceEnvSound = Source("RunEnv");
 		runner.sourceObstacleSound = Source("RunObstacle");
+		runner.runningLouiseSoundCategory = "louise_run";
+		runner.sourceLouise = Source("RunLouise");
 		runner.enableJump = true;
 		runner.speed = 2f;
 		runner.obstacles = new List<RunnerWaypoint> { new RunnerWaypoint(), new RunnerWaypoint { delay = 3f, obstacleCenter = true }, new RunnerWaypoint { delay = 3f, obstacleLeft = true, obstacleCenter = true, obstacleRight = true, canJump = true }, new RunnerWaypoint { delay = 2f } };
+
+		var dock = Box(Obj("Dock"), new Vector3(0, 0, -12 * Ahead), new Vector3(2, 4, 1));
+		var boatStart = dock.AddComponent<CheckPoint>();
+		var toBoat = dock.AddComponent<ABLEventTrigger>();
+		toBoat.triggers = new List<string> { "Blake" };
+		toBoat.triggerItems = new List<ABLEventTriggerItem> { Item(dock, ABLEventTriggerItemType.ActivateCheckpoint, 0f, null) };
+		var boat = Obj("Boat").AddComponent<Runner>();
+		boat.transform.position = new Vector3(10, 0, -30 * Ahead);
+		boat.runnerBoat = true;
+		boat.startCheckpoint = boatStart;
+		boat.runningSoundCategory = runner.runningSoundCategory;
+		boat.swipeSoundCategory = runner.swipeSoundCategory;
+		boat.jumpSoundCategory = runner.jumpSoundCategory;
+		boat.container = boat.railContainer = runner.container;
+		boat.sourceSteps = runner.sourceSteps;
+		boat.sourceEnvSound = runner.sourceEnvSound;
+		boat.obstacles = new List<RunnerWaypoint> { new RunnerWaypoint(), new RunnerWaypoint() };
 	}
 
 	static AudioGameObject Source(string name)

@@ -212,6 +212,7 @@ public class Runner : MonoBehaviour
     Vector3 basePos = obstacles [0].position + transform.position;
     container.transform.position = basePos;
     rc.position = basePos;
+    baseContainerPosition = basePos;
     StartCoroutine (currentRunnerCoroutine = RunnerCoroutine ());
 	}
 

@@ -47,13 +47,31 @@ public class DangerTests : IClassFixture<Servers>
 	[Fact]
 	public void TheRunnerCarriesBlakePastADodgedAndAHitObstacle()
 	{
-		var lines = Walk("axis Vertical -1", "wait 6", "axis Vertical 0", "wait 5", "axis Horizontal 1", "wait 0.5", "axis Horizontal 0", "wait 8");
-		Play.InOrder(lines, "state change to NULL", "RunSteps: run_steps (vol 1) loop", "RunEnv: run_env_1", "RunCues: cue_", "Feet: swipe_1", "RunObstacle: obstacle_1",
+		var lines = Walk("axis Vertical -1", "wait 6", "axis Vertical 0", "wait 1.5", "axis Horizontal 1", "wait 0.5", "axis Horizontal 0", "wait 8");
+		Play.InOrder(lines, "state change to NULL", "RunSteps: run_steps (vol 1) loop", "RunCues: cue_", "Feet: swipe_1", "RunObstacle: obstacle_1",
 			"RunCues: cue_jump", "RunCues: run_warning", "ReceiveHit , Blake is not protected, current hp : 140", "state change to Explore");
+		Play.InOrder(lines, "RunSteps: run_steps (vol 1) loop", "RunEnv: run_env_1");
 
 		lines = Walk("axis Vertical -1", "wait 6", "axis Vertical 0", "wait 1", "tap RetourMenu", "wait 3");
 		Play.InOrder(lines, "RunSteps: run_steps (vol 1) loop", "loading scene Nav - Menu", "OnLevelWasLoaded 1");
 		Assert.Equal(-1, Play.Find(lines, "RunObstacle"));
+	}
+
+	[Fact]
+	public void LouiseRunsBesideBlake()
+	{
+		var lines = Walk("axis Vertical -1", "wait 6", "axis Vertical 0", "wait 1");
+		Play.InOrder(lines, "state change to NULL", "RunLouise: louise_run (vol 1) loop");
+	}
+
+	/// <summary>After the run (to z -14), Blake walks north into the dock; the held stick is the boat's first front stroke, then a back stroke rows it to its end.</summary>
+	[Fact]
+	public void TheBoatRowsOnAFrontThenABackStroke()
+	{
+		var lines = Walk("axis Vertical -1", "wait 6", "axis Vertical 0", "wait 9", "axis Vertical 1", "wait 1", "axis Vertical 0", "wait 1.2", "axis Vertical -1", "wait 0.2", "axis Vertical 0", "wait 3");
+		Play.InOrder(lines, "RunLouise", "state change to Explore", "state change to NULL", "Feet: swipe_1", "SOUTH: jump_1", "RunSteps: ", "state change to Explore");
+		// one unit at speed 1, for the back stroke's stickTime
+		Near(1f, T(lines.Last(l => l.Contains("state change to Explore"))) - T(lines[Play.Find(lines, "SOUTH: jump_1")]));
 	}
 
 	[Fact]
@@ -157,7 +175,7 @@ public class DangerRuleTests : IClassFixture<Servers>
 		runner.obstacles[1].obstacleCenter = false;
 		runner.obstacles[1].obstacleRight = true;
 		runner.obstacles[2].obstacleCenter = runner.obstacles[2].obstacleRight = false;
-		Host.Run(DangerTests.ToTheWall.Concat("axis Vertical -1", "wait 6", "axis Vertical 0", "wait 8.3", "axis Horizontal -1", "wait 0.1", "axis Horizontal 0", "wait 4"));
+		Host.Run(DangerTests.ToTheWall.Concat("axis Vertical -1", "wait 6", "axis Vertical 0", "wait 4.3", "axis Horizontal -1", "wait 0.1", "axis Horizontal 0", "wait 4"));
 		Assert.Equal(-1, Play.Find(lines, "RunCues: cue_"));
 		Play.InOrder(lines, "RunSteps: run_steps", "RunObstacle: obstacle_1", "Feet: swipe_1", "ReceiveHit", "state change to Explore");
 	}

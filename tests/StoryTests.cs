@@ -113,6 +113,35 @@ public class StoryRuleTests : IClassFixture<Servers>
 		Assert.Equal(-4f, min);
 	}
 
+	/// <summary>The stream (radius 5) fades out once Blake, turned north by the wall, is past z 4.6, and back in as he backs off.</summary>
+	[Fact]
+	public void TheStreamFadesOutAndBackInByDistanceToBlake()
+	{
+		InProcess.Level(servers);
+		AudioSource stream = GameObject.Find("Stream").GetComponent<AudioSource>();
+		var volumes = new List<float>();
+		Host.Command("axis Vertical 1");
+		InProcess.Frames(4.5f, () => volumes.Add(stream.volume));
+		Assert.True(stream.mute && stream.volume == 0f);
+		Assert.Contains(volumes, v => v > 0.3f && v < 0.7f);
+		Host.Command("axis Vertical -1");
+		InProcess.Frames(4);
+		Assert.False(stream.mute);
+		Assert.Equal(1f, stream.volume);
+	}
+
+	/// <summary>Blake dies in the rockfall, where the stream is in range: the game over mutes it but not the gravel's environmental sound.</summary>
+	[Fact]
+	public void TheGameOverMutesAllButTheEnvironmentalSounds()
+	{
+		var lines = InProcess.Level(servers);
+		AudioSource stream = GameObject.Find("Stream").GetComponent<AudioSource>(), gravel = GameObject.Find("Gravel").GetComponent<RandomSoundArea>().audioSource;
+		Host.Run(DangerTests.ToTheWall.Concat("axis Vertical -1", "wait 3.5", "axis Vertical 0", "wait 2"));
+		Play.InOrder(lines, "[GameOver] GameOver");
+		Assert.True(stream.mute);
+		Assert.False(gravel.mute);
+	}
+
 	[Fact]
 	public void ADestroyedSilencingDialogueGivesLouiseBack()
 	{
