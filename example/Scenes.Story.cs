@@ -28,7 +28,6 @@ public static partial class Scenes
 		seq.stopUsingCheckpoint = true;
 		seq.checkpointStop = gate;
 		seq.dseq = new List<DialogueSequenceItem> { Line("dlg_menu", GameObject.Find("MenuVoice"), 0f), Line("dlg_cine", GameObject.Find("CinemaFader"), 0f), Line("dlg_self", dialogue, 0f), Line("dlg_blake", null, 0.5f) };
-		dialogue.AddComponent<DisableOnCheckpoint>().checkpoint = gate;
 
 		var done = Obj("Done").AddComponent<CheckPoint>();
 		done.checkPointName = "done";
@@ -53,6 +52,8 @@ public static partial class Scenes
 		streamSound.disableByDistance = true;
 		streamSound.fade = true;
 		streamSound.sqrDisableDistance = 25f;
+		// Registered on its own object: a second registration of the dialogue's would stop it twice.
+		stream.AddComponent<DisableOnCheckpoint>().checkpoint = gate;
 
 		var cart = Obj("Cart");
 		cart.AddComponent<AudioSource>();
@@ -114,7 +115,7 @@ public static partial class Scenes
 		var runner = Obj("Runner").AddComponent<Runner>();
 		runner.transform.position = new Vector3(0, 0, -30 * Ahead);
 		runner.startCheckpoint = run;
-		runner.runningSoundCategory = "run";
+		runner.runningSoundCategory = "running";
 		runner.swipeSoundCategory = "swipe";
 		runner.jumpSoundCategory = "jump";
 		runner.landSoundCategory = "land";
