@@ -20,7 +20,7 @@ public class DangerTests : IClassFixture<Servers>
 
 	List<string> Walk(params string[] commands)
 	{
-		return Play.Run(Play.PreparedSave(servers), Play.ToLevel.Concat(ToTheWall).Concat(commands).ToArray(), "--server", servers.url + "ok/");
+		return LevelTests.InLevel(servers, ToTheWall.Concat(commands).ToArray());
 	}
 
 	[Fact]

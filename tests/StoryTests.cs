@@ -18,7 +18,7 @@ public class StoryTests : IClassFixture<Servers>
 
 	List<string> Walk(params string[] commands)
 	{
-		return Play.Run(Play.PreparedSave(servers), Play.ToLevel.Concat(commands).ToArray(), "--server", servers.url + "ok/");
+		return LevelTests.InLevel(servers, commands);
 	}
 
 	[Fact]
