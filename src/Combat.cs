@@ -199,7 +199,7 @@ public class Combat : GameState {
 					|| CombatSystem.current.currentQueue.currentCombatStepType == CombatSequenceStepType.PUSHBACK;
 			}
 
-			//If current step is IDLE, and current element has watchful, and step delay is done
+			//If current step is WATCHFUL, and current element has watchful, and step delay is done
 			watchful = (CombatSystem.current.currentQueue.currentCombatStepType == CombatSequenceStepType.WATCHFUL && CombatSystem.current.currentQueue.canRiposte() && CombatSystem.current.currentQueue.isStepDelayDone);
 		}
 		
