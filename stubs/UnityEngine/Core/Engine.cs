@@ -28,8 +28,6 @@ namespace UnityEngine
 		public static int frameCount { get; private set; }
 
 		// Name of the last scene loaded, or null.
-		public static string sceneName { get; private set; }
-
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Component> components = new List<Component>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -103,7 +101,6 @@ namespace UnityEngine
 			{
 				building = false;
 			}
-			sceneName = s.name;
 			foreach (Component c in components.ToArray())
 			{
 				if (!c.destroyed && !c.awoken && c.go.activeInHierarchy)
@@ -156,13 +153,6 @@ namespace UnityEngine
 		}
 
 		// Runs frames for that much simulated time, stopping early once quit is requested.
-		public static void Run(float seconds)
-		{
-			int frames = (int)Math.Round(seconds / fixedStep);
-			for (int i = 0; i < frames && !quitRequested; i++)
-				Step();
-		}
-
 		static void Call(string message)
 		{
 			foreach (Component c in components.ToArray())
@@ -368,22 +358,7 @@ namespace UnityEngine
 			return clicks.Remove(label);
 		}
 
-		internal static bool TakeGUIClick(string label)
-		{
-			return ConsumeGUIClick(label);
-		}
-
 		// --- world ---
-
-		// The live GameObjects, active or not, in creation order.
-		public static IEnumerable<GameObject> AllObjects()
-		{
-			foreach (GameObject g in objects.ToArray())
-			{
-				if (!g.destroyed)
-					yield return g;
-			}
-		}
 
 		// The live components of that type, in creation order.
 		internal static List<T> LiveObjects<T>()
@@ -425,7 +400,6 @@ namespace UnityEngine
 			scenesByIndex.Clear();
 			pendingScene = null;
 			loadedOnce = false;
-			sceneName = null;
 			building = false;
 			nextOrder = 0;
 			frameCount = 0;

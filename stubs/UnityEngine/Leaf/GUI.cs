@@ -22,7 +22,7 @@ namespace UnityEngine
 
 		public static bool Button(Rect position, string text)
 		{
-			return Engine.TakeGUIClick(text);
+			return Engine.ConsumeGUIClick(text);
 		}
 
 		public static void Label(Rect position, string text)
