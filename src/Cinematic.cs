@@ -186,8 +186,11 @@ public class Cinematic : GameState {
 	}
 
 	public void forceStop(bool isDestroy = false) {
-		if (cinematicCoroutineRef != null)
+		if (cinematicCoroutineRef != null) {
 			game.StopCoroutine(cinematicCoroutineRef);
+			// Restores the movement flag that the stopped coroutine saved.
+			game.allowMovement = allowMovement;
+		}
 
 		End(true);
 		doNextCinematic = false;

@@ -211,7 +211,7 @@ public class EnemyCombatQueue : MonoBehaviour
                 PushBack();
 
                 Sound blakePushBack = AudioManager.instance.getRandomSoundByCategory(currentCombatQueueElement.definitionData.pushbackSoundName);
-                if (blakePushBack != null)
+                if (blakePushBack != null && dir != CombatDirection.HIT_DIRECTION && dir != CombatDirection.MENUVOICE)
                     blakePushBack.playOneShot(HeroCombatSlot.slots[dir].audioSource);
             }
         }
@@ -422,7 +422,9 @@ public class EnemyCombatQueue : MonoBehaviour
                     if (currentSequenceItemContinue == true)
                         continue;
 
-                    if (currentSequenceItem.stopAllSounds == true)
+                    // Slot lookups are skipped for HIT_DIRECTION and MENUVOICE, as in HitCurrentEnemy.
+                    bool hasSlot = currentCombatQueueElement.direction != CombatDirection.HIT_DIRECTION && currentCombatQueueElement.direction != CombatDirection.MENUVOICE;
+                    if (currentSequenceItem.stopAllSounds == true && hasSlot)
                     {
                         HeroCombatSlot.slots[currentCombatQueueElement.direction].audioSource1.Stop();
                         HeroCombatSlot.slots[currentCombatQueueElement.direction].audioSource2.Stop();
@@ -430,7 +432,7 @@ public class EnemyCombatQueue : MonoBehaviour
 
                     // Reactions stop the action source first, so an interrupted arm or attack cue
                     // ends.
-                    if (currentSequenceItem.stepCategory == CombatSequenceStepCategory.REACTION)
+                    if (currentSequenceItem.stepCategory == CombatSequenceStepCategory.REACTION && hasSlot)
                         HeroCombatSlot.slots[currentCombatQueueElement.direction].audioSource1.Stop();
 
 
@@ -471,7 +473,7 @@ public class EnemyCombatQueue : MonoBehaviour
                     }
 
                     yield return StartCoroutine(WaitForSecondsKillable(seqDuration));
-                    if (forceCut == true)
+                    if (forceCut == true && hasSlot)
                     {
                         HeroCombatSlot.slots[currentCombatQueueElement.direction].audioSource1.Stop();
                     }

@@ -43,8 +43,8 @@ public class HurtArea : MonoBehaviour {
 				GameController.current.gameData.stats.hp -= this.hpLostPerTick;
 				if (GameController.current.gameData.stats.hp <= 0) {
 					GameOver.gameOverCause = this.areaName;
-					// h is set in Enter; lastHurtTime is not updated after death, so it fires
-					// every frame while HP stays at 0 or below.
+					// h is set in Enter; once it has killed Blake the area stops hurting.
+					this.active = false;
 					if (this.h.OnDeath != null) {
 						this.h.OnDeath (this.gameOver);
 					}

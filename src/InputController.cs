@@ -456,6 +456,7 @@ public class InputController: MonoBehaviour {
 		InputAction action = InputAction.get();
 		action.name = actionName;
 		action.time = 0;
+		action.floatTime = 0;
 		action.phase = InputPhase.BEGIN;
 		action.value = value;
 		actions.Add(action);
@@ -476,6 +477,7 @@ public class InputController: MonoBehaviour {
 		InputAction action = InputAction.get();
 		action.name = actionName;
 		action.time = time < 0 ? 0 : time;
+		action.floatTime = 0;
 		action.phase = InputPhase.END;
 		action.value = value;
 		actions.Add(action);

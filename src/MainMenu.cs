@@ -672,7 +672,7 @@ public class MainMenu : MonoBehaviour {
       seq.StopSequence();
       seq.AddPlay(PlaySoundCoroutine("droite-gauche", false, -0.3f));
       menuTree.Left();
-    } else if (input.justDid(InputActionName.ATTACK_FRONT) != null && menuTree.currentNode.parent.name != "root") {
+    } else if (input.justDid(InputActionName.ATTACK_FRONT) != null && menuTree.currentNode.parent != null && menuTree.currentNode.parent.name != "root") {
       // A running tutorial dialogue is stopped before going back.
       if(tutoPlaying) {
         tuto.StopDialogue();

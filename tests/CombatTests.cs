@@ -168,6 +168,24 @@ public class CombatRuleTests : IClassFixture<Servers>
 	}
 
 	[Fact]
+	public void AnEnemyWithoutASlotTakesASwingAndAPushAndFightsOn()
+	{
+		var queue = InLevel();
+		queue.elements[0].direction = CombatDirection.MENUVOICE;
+		Fight(queue);
+		Until("BlakeAudio: enemy_arm");
+		Host.Run("wait 0.4", "axis Vertical 1", "axis Vertical 0");
+		Until("BlakeAudio: enemy_hurt");
+		Until("BlakeAudio: enemy_arm");
+		Host.Run("press Protection", "wait 0.1");
+		Until("BlakeAudio: enemy_attack");
+		Host.Run("press Push", "release Push", "release Protection");
+		Until("BlakeAudio: enemy_pushback");
+		Until("BlakeAudio: enemy_arm");
+		Assert.Equal(-1, Play.Find(lines, "error: "));
+	}
+
+	[Fact]
 	public void ACycleSendsTheEnemyWithItsFollowerBehindTheRestOfTheQueue()
 	{
 		var queue = InLevel();

@@ -29,6 +29,7 @@ public class DangerTests : IClassFixture<Servers>
 		var lines = Walk("axis Vertical -1", "wait 2", "axis Vertical 0", "wait 12");
 		Play.InOrder(lines, "[HurtArea] Thorns hurting blake.", "BlakeAudio: blake_hurt", "[HurtArea] Thorns hurting blake.", "[GameOver] GameOver", "cause=Thorns",
 			"BlakeAudio: louise_go", "BlakeAudio: jingle_go", "loading scene Level 1", "OnLevelWasLoaded 4", "level start GAME_STARTED");
+		Assert.Equal(-1, Play.Find(lines, "[HurtArea]", Play.Find(lines, "[GameOver] GameOver")));
 		Assert.Equal(-1, Play.Find(lines, "M_VIES"));
 	}
 
@@ -96,7 +97,7 @@ public class DangerRuleTests : IClassFixture<Servers>
 		this.servers = servers;
 	}
 
-	/// <summary>Stays in the rockfall, which hits once (the thorns would go on hurting through the longer game over).</summary>
+	/// <summary>Stays in the rockfall, which hits once.</summary>
 	static List<string> DieInTheRockfall(List<string> lines)
 	{
 		Host.Run(DangerTests.ToTheWall.Concat("axis Vertical -1", "wait 3.5", "axis Vertical 0", "wait 15"));

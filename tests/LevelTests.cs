@@ -44,6 +44,13 @@ public class LevelTests : IClassFixture<Servers>
 	}
 
 	[Fact]
+	public void ASecondGuardPushesOnlyOnceItHasLasted()
+	{
+		var lines = InLevel(servers, "press Protection", "wait 0.6", "release Protection", "wait 1", "press Protection", "wait 0.05", "press Push", "wait 1");
+		Assert.Equal(-1, Play.Find(lines, ": blake_pushback"));
+	}
+
+	[Fact]
 	public void TheRedirectWallTurnsBlakeNorthOntoTheStone()
 	{
 		var lines = InLevel(servers, "axis Vertical 1", "wait 3", "axis Vertical 0");

@@ -28,8 +28,9 @@ public class MenuTests : IClassFixture<Servers>
 	[Fact]
 	public void TheAxesAndButtonsSteerTheMenu()
 	{
-		var lines = Menu(Play.PreparedSave(servers), Left + "\nwait 1\ntap Action 2\nwait 3\n" + Right + "\nwait 3\ntap Action 2\nwait 3\ntap Action\nwait 3\n" + Back + "\nwait 3");
+		var lines = Menu(Play.PreparedSave(servers), Left + "\n" + Back + "\nwait 1\ntap Action 2\nwait 3\n" + Right + "\nwait 3\ntap Action 2\nwait 3\ntap Action\nwait 3\n" + Back + "\nwait 3");
 		Assert.Equal(-1, Play.Find(lines, ": droite-gauche"));
+		Assert.Equal(-1, Play.Find(lines, "error: "));
 		Play.InOrder(lines, ": speech_nouveaujeu", ": gauche-droite", ": speech_parametres", ": selection", ": speech_volume", ": speech_volume", ": retour", ": speech_parametres");
 	}
 
