@@ -12,7 +12,7 @@ public static class Program
 		Host.Setup(Arg(args, "--save", "save"), Arg(args, "--server", "http://127.0.0.1:8765/"));
 		Host.langCheck = Array.IndexOf(args, "--lang-check") >= 0;
 		Engine.Output = line => Console.WriteLine(Time.time.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " " + line);
-		Engine.LoadScene(Arg(args, "--scene", "Nav - Init"));
+		Scenes.Open(Arg(args, "--scene", "Nav - Init"));
 
 		var lines = new BlockingCollection<string>();
 		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();

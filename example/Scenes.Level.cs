@@ -6,7 +6,7 @@ public static partial class Scenes
 {
 	static void BuildLevel()
 	{
-		Config(Level, Menu, GameStates.Explore);
+		Config(Level, End, GameStates.Explore).nextIsTheEnd = true;
 		Languages();
 		Library("level");
 		var spawn = Obj("SpawnPoint");

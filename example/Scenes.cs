@@ -26,6 +26,24 @@ public static partial class Scenes
 		RegisterTools();
 	}
 
+	/// <summary>Opens the scene the start names. A game scene after "Nav - Init" is reached as in the game: the persistent
+	/// objects wake and start first, in a scene 0 that holds only them, then the game loads that scene through its loader.</summary>
+	public static void Open(string name)
+	{
+		int index = Array.IndexOf(names, name);
+		if (index <= Init || index == Loader)
+		{
+			Engine.LoadScene(name);
+			return;
+		}
+		Engine.RegisterScene(names[Init], Init, () => { Persistent(); Config(Init, index, GameStates.NULL); });
+		Engine.LoadScene(Init);
+		// The second frame starts what the first one's Starts added (the InputController).
+		Host.Frame();
+		Host.Frame();
+		SceneConfig.current.TransportToNextScene();
+	}
+
 	/// <summary>The rows of data/clips/LIBRARY.txt: "name seconds [category]", or "name category [extern|type]" for an AudioLibrary.</summary>
 	static List<string[]> Table(string library)
 	{
@@ -261,7 +279,6 @@ public static partial class Scenes
 	/// <summary>A scene of its own for MenuLanguageSelector, which a UI event of the scene starts.</summary>
 	static void BuildLanguage()
 	{
-		Persistent();
 		Config(Language, Menu, GameStates.Menu);
 		var go = Obj("LanguageSelector");
 		var selector = go.AddComponent<MenuLanguageSelector>();

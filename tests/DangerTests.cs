@@ -76,14 +76,16 @@ public class DangerTests : IClassFixture<Servers>
 	}
 
 	[Fact]
-	public void TheEndOfThePrototypePlaysItsClipThenQuits()
+	public void TheLevelLeadsToTheEndOfThePrototypeThatPlaysItsClipThenQuits_AndContinueGoesBackThere()
 	{
 		string save = Play.PreparedSave(servers);
-		Play.SetPref(save, "saveExists", "1");
-		Play.SetPref(save, "lastSavedScene", "The End");
-		var lines = Play.Run(save, new[] { "wait 21", "tap Action 2", "wait 4", "tap Action 2", "wait 14" }, "--server", servers.url + "ok/");
-		Play.InOrder(lines, "OnLevelWasLoaded 5", "BlakeAudio: fin", "Application.Quit");
+		var lines = Play.Run(save, Play.ToLevel.Concat("send SceneConfig TransportToNextScene", "wait 8"), "--server", servers.url + "ok/");
+		int end = Play.Find(lines, "loading scene The End");
+		Play.InOrder(lines, "loading scene The End", "OnLevelWasLoaded 5", "lastSavedScene : The End", "BlakeAudio: fin", "Application.Quit");
+		Assert.Equal(-1, Play.Find(lines, ": loading (", end));
 		Near(4f, T(lines[Play.Find(lines, "Application.Quit")]) - T(lines[Play.Find(lines, "BlakeAudio: fin")]));
+		lines = Play.Run(save, new[] { "wait 21", "tap Action 2", "wait 4", "tap Action 2", "wait 14" }, "--server", servers.url + "ok/");
+		Play.InOrder(lines, ": speech_continuer", "OnLevelWasLoaded 5", "BlakeAudio: fin", "Application.Quit");
 	}
 }
 
@@ -112,6 +114,8 @@ public class DangerRuleTests : IClassFixture<Servers>
 		DieInTheRockfall(lines);
 		Play.InOrder(lines, "[GameOver] GameOver", "BlakeAudio: jingle_go", "BlakeAudio: M_VIES_RESTE_M_1", "BlakeAudio: M_VIES_COMPTE_M_09", "BlakeAudio: M_VIES_PROCHAINE_M_1", "BlakeAudio: M_VIES_20MIN_M_1", "loading scene Level 1");
 		Assert.Equal(9, PlayerPrefs.GetInt("stats.lives"));
+		DieInTheRockfall(lines);
+		Play.InOrder(lines, "BlakeAudio: M_VIES_COMPTE_M_09", "[GameOver] GameOver", "BlakeAudio: M_VIES_COMPTE_M_08");
 	}
 
 	[Fact]

@@ -47,8 +47,9 @@ public class LanguageTests : IClassFixture<Servers>
 	[Fact]
 	public void TheLanguageSelectorSpeaksEachChoiceAndKeepsTheValidatedOne()
 	{
-		var lines = Play.Run(Play.NewSave(), new[] { "wait 5", "tap Action", "wait 5", "tap Action 2", "wait 1" }, "--scene", "Nav - Language");
-		Play.InOrder(lines, "MENU LANG SELECTOR START", ": english", ": enConfirm", ": enChange", ": english", ": selection", "language selected: EN");
+		var lines = Play.Run(Play.NewSave(), new[] { "wait 8", "axis Horizontal 1", "axis Horizontal 0", "wait 4", "tap Action", "wait 4", "tap Action 2", "wait 1" }, "--scene", "Nav - Language");
+		Play.InOrder(lines, "MENU LANG SELECTOR START", ": english", ": enConfirm", ": enChange", ": droite-gauche", ": francais", ": frConfirm", ": frChange", ": francais", ": selection", "language selected: FR");
+		Assert.Equal(-1, Play.Find(lines, "error: "));
 	}
 }
 

@@ -103,6 +103,6 @@ public class MenuTests : IClassFixture<Servers>
 	public void TheQuitNodeEndsTheGame()
 	{
 		var lines = Menu(Play.PreparedSave(servers), "tap Action 2\nwait 4\n" + Left + "\nwait 3\ntap Action 2\nwait 3");
-		Play.InOrder(lines, ": speech_quitter", ": selection", "Application.Quit");
+		Play.InOrder(lines, ": speech_quitter", ": selection", "Application.Quit", "analytics: quit");
 	}
 }

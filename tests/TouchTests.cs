@@ -36,8 +36,9 @@ public class TouchTests : IClassFixture<Servers>
 	[Fact]
 	public void APinchInGuardsUntilTheFingersLift_AFastPinchOutPushes()
 	{
-		var lines = Run(Play.ToLevel.Concat("touch pinch in slow", "wait 1", "touch lift", "wait 1", "touch pinch in", "wait 1", "touch lift", "wait 1", "touch pinch in", "wait 1", "touch pinch out", "wait 1", "touch lift", "wait 1"));
+		var lines = Run(Play.ToLevel.Concat("touch pinch in slow", "wait 1", "touch lift", "wait 1", "touch pinch in", "wait 1", "touch pinch out slow", "wait 1", "touch lift", "wait 1", "touch pinch in", "wait 1", "touch pinch out", "wait 1", "touch lift", "wait 1"));
 		Play.InOrder(lines, "state change to Explore", ": blake_shield", ": blake_shieldOff", ": blake_shield", ": blake_pushback");
 		Assert.Equal(2, lines.FindAll(l => l.Contains(": blake_shield (")).Count);
+		Assert.Single(lines, l => l.Contains(": blake_pushback"));
 	}
 }

@@ -37,6 +37,8 @@ public class EasyTouch : MonoBehaviour
 			{
 				touchStart[t.fingerId] = Time.time;
 				touchOrigin[t.fingerId] = t.position;
+				// A pinch's distance starts again when its fingers come down.
+				lastPinchDistance = -1f;
 				Raise(On_TouchStart, g);
 			}
 			if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)

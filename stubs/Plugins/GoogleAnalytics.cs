@@ -1,5 +1,4 @@
-// Stand-in for the Google analytics plug-ins (GoogleAnalyticsV4, Google Universal Analytics; nothing is sent anywhere): each hit is printed and kept.
-using System.Collections.Generic;
+// Stand-in for the Google analytics plug-ins (GoogleAnalyticsV4, Google Universal Analytics; nothing is sent anywhere): each hit is printed.
 using UnityEngine;
 
 namespace GoogleAnalyticsV4
@@ -16,14 +15,6 @@ public static class GAnalytics
 
 public sealed class GoogleUniversalAnalytics
 {
-	// Host side: every hit sent, as printed (without the "google analytics: " prefix).
-	public static readonly List<string> sent = new List<string>();
-
-	static GoogleUniversalAnalytics()
-	{
-		Engine.Resetting += () => sent.Clear();
-	}
-
 	public void sendAppScreenHit(string screenName)
 	{
 		Send("screen " + screenName);
@@ -36,7 +27,6 @@ public sealed class GoogleUniversalAnalytics
 
 	static void Send(string hit)
 	{
-		sent.Add(hit);
 		Engine.Print("google analytics: " + hit);
 	}
 }

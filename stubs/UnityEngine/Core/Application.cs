@@ -26,6 +26,12 @@ namespace UnityEngine
 		{
 			Engine.Print("Application.Quit");
 			Engine.quitRequested = true;
+			// The player destroys every object as it quits: their OnDisable and OnDestroy run at the end of the frame.
+			foreach (GameObject g in Engine.objects)
+			{
+				if ((object)g.transform.parentT == null)
+					Engine.QueueDestroy(g);
+			}
 		}
 
 		public static void OpenURL(string url)

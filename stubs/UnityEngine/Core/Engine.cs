@@ -27,7 +27,7 @@ namespace UnityEngine
 
 		public static int frameCount { get; private set; }
 
-		// Name of the last scene loaded, or null.
+		// Every object and component alive, in creation order, and the running coroutines.
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Component> components = new List<Component>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
@@ -152,7 +152,7 @@ namespace UnityEngine
 			components.RemoveAll(c => c.destroyed);
 		}
 
-		// Runs frames for that much simulated time, stopping early once quit is requested.
+		// Sends the message to every started, running component.
 		static void Call(string message)
 		{
 			foreach (Component c in components.ToArray())
@@ -370,15 +370,6 @@ namespace UnityEngine
 					list.Add((T)(object)c);
 			}
 			return list;
-		}
-
-		internal static IEnumerable<MonoBehaviour> LiveBehaviours()
-		{
-			foreach (Component c in components.ToArray())
-			{
-				if (!c.destroyed && c is MonoBehaviour)
-					yield return (MonoBehaviour)c;
-			}
 		}
 
 		// Back to a blank world: no objects, no scenes, time 0, no input; nothing is called on the objects.

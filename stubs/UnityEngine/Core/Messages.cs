@@ -42,11 +42,6 @@ namespace UnityEngine
 			return found;
 		}
 
-		internal static bool Has(object target, string name)
-		{
-			return Find(target.GetType(), name).Length > 0;
-		}
-
 		internal static bool Send(object target, string name)
 		{
 			return Send(target, name, null, false);
