@@ -129,6 +129,7 @@ public class Combat : GameState {
 			    CombatSystem.current.currentQueue != null &&
 			    CombatSystem.current.currentQueue.currentCombatQueueElement != null &&
 			    CombatSystem.current.currentQueue.currentCombatQueueElement.direction != CombatDirection.MENUVOICE &&
+			    CombatSystem.current.currentQueue.currentCombatQueueElement.direction != CombatDirection.HIT_DIRECTION &&
 			    CombatSystem.current.currentQueue.currentCombatQueueElement.direction != CombatDirection.SOUTH)
 				src = HeroCombatSlot.slots[CombatSystem.current.currentQueue.currentCombatQueueElement.direction].audioSource2;
 

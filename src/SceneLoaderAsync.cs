@@ -18,6 +18,7 @@ public class SceneLoaderAsync : MonoBehaviour {
 		if (sayLoading) {
 			game.audioSFX.PlayOneShot (loadingSound);
 		}
+		sayLoading = true;
 
 		bool loaded = false;
 		game.assetBundles.DoneLoadingNextSceneBundles = () => { loaded = true; };

@@ -183,6 +183,13 @@ public class CombatRuleTests : IClassFixture<Servers>
 		Until("BlakeAudio: enemy_pushback");
 		Until("BlakeAudio: enemy_arm");
 		Assert.Equal(-1, Play.Find(lines, "error: "));
+
+		queue = InLevel();
+		queue.elements[0].direction = CombatDirection.HIT_DIRECTION;
+		GameController.current.gameData.stats.hp = 1000;
+		Fight(queue);
+		Host.Run("press Protection", "wait 0.5", "press Push", "release Push", "release Protection");
+		Assert.True(Play.Find(lines, ": blake_pushback") > 0 && Play.Find(lines, "error: ") < 0, string.Join("\n", lines));
 	}
 
 	[Fact]

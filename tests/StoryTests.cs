@@ -30,9 +30,9 @@ public class StoryTests : IClassFixture<Servers>
 		Near(1f, T(lines[Play.Find(lines, "BlakeAudio: cine_forest")]) - T(lines[Play.Find(lines, "cine_intro")]));
 		Near(3.6f, T(lines[Play.Find(lines, "cine_outro")]) - T(lines[Play.Find(lines, "BlakeAudio: cine_forest")]));
 
-		// Ended by RetourMenu, then continued from the menu: Blake walks again, into the story's trigger.
+		// Ended by RetourMenu, then continued from the menu: the way back says loading, and Blake walks again, into the story's trigger.
 		lines = Walk("axis Vertical 1", "wait 6", "axis Vertical 0", "wait 1", "tap RetourMenu", "wait 8", "tap Action 2", "wait 2", "tap Action 2", "wait 8", "axis Vertical 1", "wait 1");
-		Play.InOrder(lines, "state change to Cinematic", "BlakeAudio: cine_intro", "loading scene Nav - Menu", "loading scene Level 1", "Gate (CheckPoint) is done.");
+		Play.InOrder(lines, "state change to Cinematic", "BlakeAudio: cine_intro", "loading scene Nav - Menu", "loading scene Level 1", ": loading (", "Gate (CheckPoint) is done.");
 		Assert.Equal(-1, Play.Find(lines, "cine_outro"));
 	}
 
