@@ -62,8 +62,19 @@ public class ABLInit : MonoBehaviour {
 			yield return null;
 		}
 
+		// Without the language index there is no choice to offer: French, the default below, is
+		// kept and the menu comes.
+		if (!string.IsNullOrEmpty(www.error))
+		{
+			gameData.lang = Lang.FR;
+			gameObject.AddComponent<MainMenu>();
+			Destroy(this);
+			yield break;
+		}
+
 		string localPath = pDataPath + "/lang.xml";
 		string xmlString = www.text;
+		www.Dispose();
 
 		XMLParser parser = new XMLParser();
 		XMLNode root = parser.Parse(xmlString);
@@ -85,6 +96,7 @@ public class ABLInit : MonoBehaviour {
 
 			// A failed download gives no clip, and that language is skipped.
 			AudioClip clip = www.GetAudioClip(false, false);
+			www.Dispose();
 			// Dictionary.Add throws if two lang nodes share a name.
 			if(clip != null) {
 				print("Loaded " + currlang + " " + langName + " " + clip.length);

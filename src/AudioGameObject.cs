@@ -220,13 +220,13 @@ public class AudioGameObject : MonoBehaviour {
 				enable = false;
 				disabled = true;
 				volume = 0;
-				insideDistance = false;
+				insideDistance = true;
 			} else if(sqrDist < sqrDisableDistance) {
 				mute = false;
 				enable = true;
 				disabled = false;
 				volume = baseVolume;
-				insideDistance = true;
+				insideDistance = false;
 			}
 			lastSqrDist = sqrDist;
 		} else if(startDisabled) {

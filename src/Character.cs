@@ -44,8 +44,10 @@ public class CharacterCombatStats : CharacterStats
     {
         base.copyFrom(stats);
 
-        // The cast yields null for a plain CharacterStats, so copying from one throws here.
+        // A plain CharacterStats has no combat stats, so only the base fields are copied.
         CharacterCombatStats s = stats as CharacterCombatStats;
+        if (s == null)
+            return;
 
         attack = s.attack;
         defense = s.defense;

@@ -758,14 +758,17 @@ public class CheckInitConfigs : MonoBehaviour
                         Directory.CreateDirectory(localDir);
                     }
 
-                    // The raw downloaded bytes are written to disk; the bundle loaded from them is
-                    // only used to be unloaded.
+                    // The raw downloaded bytes are written to disk; the bundle loaded from them, if
+                    // any, is only used to be unloaded.
                     Utils.ByteArrayToFile(assetBundlePathLocal, www.bytes); // Abrimos el fichero, y clonamos el archivo que tenemos en bytes.
 
                     loadingQueue.Remove(asset);
 
-                    assetBundle.Unload(true);
-                    DestroyImmediate(assetBundle);
+                    if (assetBundle != null)
+                    {
+                        assetBundle.Unload(true);
+                        DestroyImmediate(assetBundle);
+                    }
                 }
             }
             // The using block already disposed www; this second Dispose acts on the same object.

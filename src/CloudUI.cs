@@ -115,6 +115,8 @@ public class CloudUI : MonoBehaviour
 		{
 			float t = (Time.realtimeSinceStartup - startTime) / duration;
 			col.b = (col.g = Mathf.Lerp(0f, 1f, t));
+			this.cloud1.color = col;
+			this.cloud2.color = col;
 			yield return null;
 		}
 		RawImage rawImage = this.cloud1;

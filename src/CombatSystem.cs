@@ -60,14 +60,17 @@ public class CombatSystem : MonoBehaviour
         if (EnemyCombatQueue.list.Contains(enemyCombatQueue) == false)
             return;
         currentQueue = enemyCombatQueue;
-        // Each start adds another handler to the queue's event, so starting the same queue twice
-        // raises onComplete twice per completion.
-        currentQueue.onComplete += () =>
-        {
-            if (onComplete != null)
-                onComplete();
-        };
+        // The handler is taken off before it is added, so starting the same queue twice still
+        // raises onComplete once per completion.
+        currentQueue.onComplete -= OnQueueComplete;
+        currentQueue.onComplete += OnQueueComplete;
         currentQueue.StartQueue();
+    }
+
+    void OnQueueComplete()
+    {
+        if (onComplete != null)
+            onComplete();
     }
 
     public EnemyCombatQueue GetRandomQueue()
@@ -81,11 +84,8 @@ public class CombatSystem : MonoBehaviour
     public void StartRandom()
     {
         currentQueue = GetRandomQueue();
-        currentQueue.onComplete += () =>
-        {
-            if (onComplete != null)
-                onComplete();
-        };
+        currentQueue.onComplete -= OnQueueComplete;
+        currentQueue.onComplete += OnQueueComplete;
         currentQueue.StartQueue();
     }
 

@@ -23,7 +23,9 @@ public class Credits : GameState {
 		}
 
 		if (dialogCredits == null) {
-			dialogCredits = GameObject.Find("Dialog credits").GetComponent<DialogueSequence>();
+			GameObject dialogObject = GameObject.Find("Dialog credits");
+			if (dialogObject != null)
+				dialogCredits = dialogObject.GetComponent<DialogueSequence>();
 			if (dialogCredits == null)
 				return;
 		}

@@ -41,8 +41,13 @@ public class DialogueSequence : MonoBehaviour
     public void StartDialogue()
     {
         // Restarting cancels any sequence already running on this object, so calling this twice
-        // never runs two sequencers on it.
+        // never runs two sequencers on it; a silencing run cut this way gives its lock back.
+        if (!louiseCanTalk && seq != null && !isDone && Louise.current != null)
+        {
+            Louise.current.stateLock--;
+        }
         StopAllCoroutines();
+        isDone = false;
 
         foreach (DialogueSequenceItem d in dseq)
         {
@@ -283,13 +288,14 @@ public class DialogueSequence : MonoBehaviour
         running = false;
         current = null;
 
-        // Checkpoint-stopped sequences are only marked done by StopDialogue.
+        // Checkpoint-stopped sequences are only marked done, and their lock only released, by
+        // StopDialogue (or OnDestroy).
         if (!stopUsingCheckpoint)
         {
             isDone = true;
         }
 
-        if (!louiseCanTalk && Louise.current != null)
+        if (!louiseCanTalk && !stopUsingCheckpoint && Louise.current != null)
         {
             Louise.current.stateLock--;
         }

@@ -194,9 +194,10 @@ public class EnemyCombatQueue : MonoBehaviour
         }
         else if (currentCombatStepType == CombatSequenceStepType.WATCHFUL)
         {
-            // A strike during WATCHFUL never deals damage; it always triggers the riposte
-            // reaction.
-            Riposte();
+            // A strike during WATCHFUL never deals damage; it triggers the riposte reaction when
+            // the sequence has one.
+            if (riposte != null)
+                Riposte();
         }
     }
 
@@ -377,6 +378,8 @@ public class EnemyCombatQueue : MonoBehaviour
                 if (playedOnce == true && currentSequenceItem.step == CombatSequenceStepType.INTRO)
                 {
                     currentSequenceItemIndex++;
+                    if (currentSequenceItemIndex > localSeq.Count - 1)
+                        currentSequenceItemIndex = 0;
                 }
                 else if (nextSetupRemoveWatchful == true && currentSequenceItem.step == CombatSequenceStepType.WATCHFUL)
                 {

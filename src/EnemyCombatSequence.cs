@@ -19,6 +19,7 @@ public class EnemyCombatSequence : MonoBehaviour
                 // Without LangConfig the values are taken without extern data.
                 item.m_duration.setExternData(LangConfig.instance.currentFloatData);
                 item.m_delay.setExternData(LangConfig.instance.currentFloatData);
+                item.m_stepDelay.setExternData(LangConfig.instance.currentFloatData);
             }
             item.delay = item.m_delay;
             item.duration = item.m_duration;
@@ -30,6 +31,7 @@ public class EnemyCombatSequence : MonoBehaviour
             {
                 item.m_duration.setExternData(LangConfig.instance.currentFloatData);
                 item.m_delay.setExternData(LangConfig.instance.currentFloatData);
+                item.m_stepDelay.setExternData(LangConfig.instance.currentFloatData);
             }
             item.delay = item.m_delay;
             item.duration = item.m_duration;
@@ -85,8 +87,6 @@ public class EnemyCombatSequence : MonoBehaviour
         EnemyCombatSequence seq = go.AddComponent<EnemyCombatSequence>();
         List<EnemyCombatSequenceItem> newActiveSeq = new List<EnemyCombatSequenceItem>();
 
-        // The sound and noDirectionForSound fields are not carried over, so they keep their
-        // default values in the clone.
         foreach (EnemyCombatSequenceItem item in toClone.activeCombatSequenceList)
         {
             EnemyCombatSequenceItem newItem = new EnemyCombatSequenceItem();
@@ -103,6 +103,8 @@ public class EnemyCombatSequence : MonoBehaviour
             newItem.stepDelay = item.stepDelay;
             newItem.hitCount = item.hitCount;
             newItem.maxHitPushback = item.maxHitPushback;
+            newItem.sound = item.sound;
+            newItem.noDirectionForSound = item.noDirectionForSound;
 
             newItem.stepCategory = CombatSequenceStepCategory.ACTION;
             newActiveSeq.Add(newItem);
@@ -127,6 +129,8 @@ public class EnemyCombatSequence : MonoBehaviour
             newItem.stepDelay = item.stepDelay;
             newItem.hitCount = item.hitCount;
             newItem.maxHitPushback = item.maxHitPushback;
+            newItem.sound = item.sound;
+            newItem.noDirectionForSound = item.noDirectionForSound;
 
             newItem.stepCategory = CombatSequenceStepCategory.REACTION;
             newReactionSeq.Add(newItem);

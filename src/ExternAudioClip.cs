@@ -79,7 +79,6 @@ public class ExternAudioClip {
     {
         // Clearing the cache makes the next audioClip read look the clip up again.
         this.m_fixedValue = null;
-        this.m_externData = null;
     }
 
 	public void setExternData(ExternAudioClipData eacd) {
@@ -88,7 +87,7 @@ public class ExternAudioClip {
 
 	/// <summary>
 	/// Extern mode gives the looked-up name, or null when the data, the key or the entry is
-	/// missing.
+	/// missing; otherwise the clip's name, or null before a clip is assigned or loaded.
 	/// </summary>
 	public static implicit operator string(ExternAudioClip a_source) {
 		if(a_source.m_extern) {
@@ -99,6 +98,6 @@ public class ExternAudioClip {
 			}
 			return null;
 		}
-		return a_source.m_fixedValue.name;
+		return a_source.m_fixedValue != null ? a_source.m_fixedValue.name : null;
 	}
 }

@@ -613,6 +613,7 @@ public class GameController : MonoBehaviour
 
 		Combat.combatQueue = null;
 		currentArea = null;
+		inCombatArea = false;
 		if(combatAreaDelayIenumerator!=null){
 			StopCoroutine(combatAreaDelayIenumerator);
 		}

@@ -17,7 +17,7 @@ public class GameData {
 	public GameController game;
 	public string currentScene;
 	public bool firstLoadDone;
-	public float lastStarted = -1;
+	public double lastStarted = -1;
 	public bool menuPassed;
 	public bool saveExists;
 	public string lastSavedScene = string.Empty;
@@ -71,7 +71,7 @@ public class GameData {
 
 
 
-		this.lastStarted = float.Parse (Utils.TimeMS ());
+		this.lastStarted = double.Parse (Utils.TimeMS ());
 		PlayerPrefs.SetString ("lastStarted", this.lastStarted.ToString ());
 
 		this.game = game;
@@ -91,9 +91,9 @@ public class GameData {
 
 		// Walks the nextSceneID chain from the first scene, collecting enabled, saveable scenes in
 		// play order; disabled scenes are skipped by following nextSceneIndex instead. The loop
-		// runs Count - 1 times, so a chain longer than that is cut short and a cycle just repeats
+		// runs Count times, so a chain longer than that is cut short and a cycle just repeats
 		// scenes.
-		for (int i = 0; i < scenes.Count - 1; i++) {
+		for (int i = 0; i < scenes.Count; i++) {
 			if (nextScene.enabled) {
 				if (nextScene.canSave) {
 					this.gameScenes.Add (nextScene);
@@ -247,7 +247,7 @@ public class GameData {
 		this.saveExists = PlayerPrefs.GetInt ("saveExists") == 1;
 		this.lastSavedScene = PlayerPrefs.GetString ("lastSavedScene");
 		// On a failed parse TryParse sets lastStarted to 0.
-		float.TryParse (PlayerPrefs.GetString ("lastStarted"), out this.lastStarted);
+		double.TryParse (PlayerPrefs.GetString ("lastStarted"), out this.lastStarted);
 
 		string langStr = PlayerPrefs.GetString ("lang");
 		if (!string.IsNullOrEmpty (langStr)) {
@@ -281,7 +281,8 @@ public class GameData {
 		GameController.godMode = false;
 		// Written at once as well as in Sync.
 		PlayerPrefs.SetInt ("firstLoadDone", this.firstLoadDone ? 1 : 0);
-		this.lastStarted = float.Parse (Utils.TimeMS ());
+		PlayerPrefs.SetInt ("isLoggedIn", this.isLoggedIn ? 1 : 0);
+		this.lastStarted = double.Parse (Utils.TimeMS ());
 
 		this.lang = Lang.FR;
 		this.vibration = true;

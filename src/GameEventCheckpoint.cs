@@ -69,6 +69,7 @@ public class GameEventCheckpoint : CheckPoint {
 					if (this.game.state == GameStates.Combat && Combat.combatQueue != null) {
 						// EXIT_COMBAT waits on entering combat for that queue's completion instead
 						// of the state change.
+						Combat.combatQueue.onComplete -= this.onCombatComplete;
 						Combat.combatQueue.onComplete += this.onCombatComplete;
 					}
 					break;

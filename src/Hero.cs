@@ -45,6 +45,7 @@ public class Hero : MonoBehaviour {
 
     protected float lastEnvironmentVolume;
     private IEnumerator envFade;
+    private bool environmentMuted;
     private IEnumerator lowpassTweenRef;
     private IEnumerator masterVolumeFade;
 
@@ -107,9 +108,10 @@ public class Hero : MonoBehaviour {
         if (envFade != null) StopCoroutine(envFade);
         if (mute)
         {
-            // Saves the live volume before muting, so the unmute restores it. Muting twice in a
-            // row stores -80 and the unmute then stays silent.
-            masterMix.GetFloat("EnvironmentVolume", out lastEnvironmentVolume);
+            // Saves the live volume before the first mute, so the unmute restores it even after
+            // a second mute or one during a mute fade.
+            if (!environmentMuted) masterMix.GetFloat("EnvironmentVolume", out lastEnvironmentVolume);
+            environmentMuted = true;
             // -80 dB is the mixer floor and acts as silence. A zero duration skips the fade and
             // sets the value at once.
             if (fadeDuration == 0) masterMix.SetFloat("EnvironmentVolume", -80);
@@ -118,6 +120,7 @@ public class Hero : MonoBehaviour {
         }
         else
         {
+            environmentMuted = false;
             if (fadeDuration == 0) masterMix.SetFloat("EnvironmentVolume", lastEnvironmentVolume);
             else
             {

@@ -99,6 +99,8 @@ public class HurtArea : MonoBehaviour {
 	}
 
 	private void Update () {
+		// A collider destroyed inside gets no exit event, so it is dropped here.
+		this.touchingColliders.RemoveAll (c => c == null);
 		if (this.active) {
 			foreach (Collider c in this.touchingColliders) {
 				this.Stay (c);
@@ -107,9 +109,11 @@ public class HurtArea : MonoBehaviour {
 	}
 
 	private void OnTriggerStay (Collider other) {
-		// Adds colliders already inside when the area is enabled, which get no enter event.
+		// Adds colliders already inside when the area is enabled, which get no enter event, and
+		// enters them here.
 		if (!this.touchingColliders.Contains (other)) {
 			this.touchingColliders.Add (other);
+			this.Enter (other);
 		}
 	}
 

@@ -277,7 +277,7 @@ public class InputController: MonoBehaviour {
 	void EasyTouch_On_TouchStart (Gesture gesture) {
 		if (!attackMode) return;
 		GameObject tGO = GameController.current.trail.gameObject;
-		if (tGO.activeSelf) {
+		if (!tGO.activeSelf) {
 			tGO.SetActive(true);
 		}
 		// Marks a one-finger swipe as started so TouchDown does not reset swipeDone again.
@@ -467,9 +467,7 @@ public class InputController: MonoBehaviour {
 		foreach(InputAction ia in actions) {
 			if (ia.name == actionName) {
 				ia.phase = InputPhase.END;
-				// An existing entry receives the time argument as its value, not the value
-				// argument; with the default time, its value becomes 0.
-				ia.value = time < 0 ? 0 : time;
+				ia.value = value;
 				ActionEndFilter(actionName);
 				return;
 			}
@@ -662,9 +660,9 @@ public class InputController: MonoBehaviour {
 				swipeVec = t.position - startPosition;
 				
 				swipeVel = t.deltaPosition/t.deltaTime;
-				// sqrMagnitude is compared with minSwipeLength without squaring it, so with 25 the
-				// distance needed is only 5 pixels. The speed must exceed 1000 pixels per second.
-				if (  swipeVec.sqrMagnitude >= minSwipeLength 
+				// The swipe must be at least minSwipeLength pixels long, and faster than 1000 pixels
+				// per second.
+				if (  swipeVec.sqrMagnitude >= minSwipeLength * minSwipeLength 
 				   && swipeVel.sqrMagnitude > 1e6f
 				   && validateSwipe(swipeVec, accTime)) {
 					ended = true;

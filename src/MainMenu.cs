@@ -622,7 +622,7 @@ public class MainMenu : MonoBehaviour {
     int count = 0;
     foreach (Sound s in menuSounds) {
       // Counts entries whose description is set, for the pause log.
-      if (s.description != null) {
+      if (s != null && s.description != null) {
         count++;
       }
     }
@@ -634,7 +634,7 @@ public class MainMenu : MonoBehaviour {
   /// </summary>
   protected Sound getSoundByName(string name) {
     foreach (Sound s in menuSounds) {
-      if (s.description.name == name) {
+      if (s != null && s.description.name == name) {
         return s;
       }
     }

@@ -71,7 +71,7 @@ public class MovingObject : MonoBehaviour {
             // A duration of zero or less skips the travel loop, and the object just snaps to the
             // end position.
             float durinv = 1 / duration;
-            while((currTime = Time.time - startTime) <= duration) {
+            while((currTime = Time.time - startTime) < duration) {
                 waypoints.GetPositionAtTime(currTime * durinv, wpdata);
                 // Moves 85% of the way toward the path point each frame, which smooths the motion
                 // while staying close to the path.
@@ -90,7 +90,7 @@ public class MovingObject : MonoBehaviour {
                 }
 
                 startTime = Time.time;
-                while((currTime = Time.time - startTime) <= duration) {
+                while((currTime = Time.time - startTime) < duration) {
                     // YOYO runs the path backwards over the same duration, after the same delay.
                     waypoints.GetPositionAtTime(1 - currTime *durinv, wpdata);
                     transform.position = Vector3.Lerp(transform.position, wpdata.to, 0.85f);

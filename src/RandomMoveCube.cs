@@ -67,15 +67,15 @@ public class RandomMoveCube : MonoBehaviour {
 
     public Vector3 getRandomV3InBounds(){
         var movementBoundsCollider = movementBounds.GetComponent<BoxCollider>();
-        // Scales the box size by a random factor per axis, then offsets it by the box center and
-        // size, in the box's local space.
+        // Scales the box size by a random factor per axis, then offsets it by the box center less
+        // half the size, in the box's local space.
         Vector3 localPosition = movementBoundsCollider.size;
         localPosition.x *= UnityEngine.Random.value;
         localPosition.y *= UnityEngine.Random.value;
         localPosition.z *= UnityEngine.Random.value;
-        localPosition.x -= movementBoundsCollider.center.x + movementBoundsCollider.size.x;
-        localPosition.y -= movementBoundsCollider.center.y + movementBoundsCollider.size.y;
-        localPosition.z -= movementBoundsCollider.center.z + movementBoundsCollider.size.z;
+        localPosition.x += movementBoundsCollider.center.x - movementBoundsCollider.size.x * 0.5f;
+        localPosition.y += movementBoundsCollider.center.y - movementBoundsCollider.size.y * 0.5f;
+        localPosition.z += movementBoundsCollider.center.z - movementBoundsCollider.size.z * 0.5f;
         return movementBounds.transform.TransformPoint(localPosition);
     }
 }

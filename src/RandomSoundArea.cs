@@ -173,7 +173,9 @@ public class RandomSoundArea : MonoBehaviour {
 	void Update()
 	{
 		// Stay runs for every tracked collider each frame, so two matching movers share one
-		// lastPosition and reset each other's step distance.
+		// lastPosition and reset each other's step distance. A collider destroyed inside gets no
+		// exit event, so it is dropped first.
+		touchingColliders.RemoveAll(c => c == null);
 		IEnumerator e = touchingColliders.GetEnumerator();
 		while(e.MoveNext()){
 			Collider c = (Collider)e.Current;

@@ -6,14 +6,14 @@ public class RandomSpawn : MonoBehaviour {
     public Hero hero;
 
     void Awake() {
-        // Picks a random XZ point over the room collider's size, offset from the room's position.
+        // Picks a random XZ point over the room collider's size, offset from its bounds' minimum.
         var rcb = tbeRoom.GetComponent<Collider>().bounds;
         var tbesize = rcb.size;
         var sz = new Vector2(tbesize.x, tbesize.z);
         var dif = new Vector2(sz.x * Random.value, sz.y * Random.value);
         dif += new Vector2(
-                  tbeRoom.transform.position.x,
-                  tbeRoom.transform.position.z);
+                  rcb.min.x,
+                  rcb.min.z);
         var oldPos = hero.gameObject.transform.position;
         oldPos.x = dif.x;
         oldPos.z = dif.y;

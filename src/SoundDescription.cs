@@ -61,9 +61,8 @@ public class SoundDescription
 
     public override int GetHashCode()
     {
-        // Hash stays reference-based, so equal descriptions can hash differently in dictionaries
-        // and sets.
-        return base.GetHashCode();
+        // Built from the same name and path as Equals, so equal descriptions hash alike.
+        return (this.name + this.path).GetHashCode();
     }
 
     public override string ToString()
@@ -73,10 +72,12 @@ public class SoundDescription
 
     public static SoundDescription Clone(SoundDescription from)
     {
-        // The constructor strips resPath+relpath again, so from.path must still carry that prefix
-        // for the clone to get a valid path.
-        SoundDescription s = new SoundDescription(from.name, from.relpath, from.path, from.ext, 1, 0, 0);
+        // The constructor strips resPath+relpath, so that prefix is put back on from.path.
+        SoundDescription s = new SoundDescription(from.name, from.relpath, resPath + from.relpath + from.path, from.ext, 1, 0, 0);
         s.category = from.category;
+        s.type = from.type;
+        s.binaural = from.binaural;
+        s.canBeStopped = from.canBeStopped;
         s.group = from.group;
         s.defaultVolume = from.defaultVolume;
         s.forcedDuration = from.forcedDuration;

@@ -7,7 +7,7 @@ public class TBE_SRChange : MonoBehaviour
 
 	void Start () 
 	{
-		
+		AudioSettings.outputSampleRate = SampleRate;
 		Debug.Log("Audio Sample Rate Set To: " + AudioSettings.outputSampleRate );
 		// Loads the scene at build index LevelNumber right after logging.
 		Application.LoadLevel(LevelNumber);

@@ -7,7 +7,7 @@ using TBE_3DCore;
 public class TBE_ScreenDebug : MonoBehaviour 
 {
 	private bool ready		   = false;
-	private bool onScreen	   = false;
+	private bool onScreen	   = true;
 	private string version	   = string.Empty;
 	private string unityVersion = string.Empty;
 	private string expectedVersion = string.Empty;
@@ -90,7 +90,7 @@ public class TBE_ScreenDebug : MonoBehaviour
 		}
 
 		// Labels sit at fixed positions, and their order differs from the log order.
-		GUI.Label(new Rect(10,10,600,200), version);
+		GUI.Label(new Rect(10,0,600,200), version);
 		GUI.Label(new Rect(10,20,600,200), unityVersion);
 		GUI.Label(new Rect(10,40,600,200), license);
 		GUI.Label(new Rect(10,60,600,200), expectedVersion);

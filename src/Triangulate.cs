@@ -55,7 +55,7 @@ public static class Triangulate {
 		{
 			// if we loop, it is probably a non-simple polygon
 			if ( ( count-- ) <= 0 )
-				return indices.ToArray();
+				break;
 			
 			// three consecutive vertices in current polygon, <u,v,w>
 			int u = v;    if ( nv <= u ) u = 0;     // previous

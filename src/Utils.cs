@@ -102,7 +102,7 @@ public class Utils {
 
     public static float CentimeterToInch(float c)
     {
-        return c * 0.39f;
+        return c / 2.54f;
     }
 
     public static float InchToRealPixel(float i)
@@ -132,11 +132,12 @@ public class Utils {
 
     public static bool ByteArrayToFile( string a_filePath, byte[] a_bytes)
     {
+        FileStream stream = null;
         try
         {
             // FileMode.Create overwrites an existing file. Errors are logged and reported as
-            // false.
-            FileStream stream = new FileStream(a_filePath, FileMode.Create, FileAccess.Write);
+            // false, and the file is closed.
+            stream = new FileStream(a_filePath, FileMode.Create, FileAccess.Write);
             stream.Write(a_bytes, 0, a_bytes.Length);
             stream.Flush();
             stream.Close();
@@ -146,6 +147,8 @@ public class Utils {
         catch (Exception exception) 
         {
             Debug.Log("Exception caught in process: " + exception.ToString());
+            if (stream != null)
+                stream.Dispose();
         }
 
         return false;

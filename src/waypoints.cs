@@ -428,7 +428,7 @@ public class Waypoints : MonoBehaviour {
 				
 				wpd.line = wpl;
 				wpd.lineTime = 1 - lineTime * wpl.invDistance;
-				wpd.totalTime = ( wpd.line.accDistance + lineTime ) * invWaypointsDistance;
+				wpd.totalTime = ( wpd.line.accDistance + ( distTime - accum ) ) * invWaypointsDistance;
 				wpd.to = Vector3.Lerp( wpl.p0, wpl.p1, wpd.lineTime );
 				return wpd;
 			}
@@ -463,6 +463,7 @@ public class Waypoints : MonoBehaviour {
 				DestroyImmediate( wpi.waypointObject );
 			}
 		}
+		waypoints.RemoveAll( item => item.waypointObject == null );
 		
 		MakeLines();
 	}
@@ -513,8 +514,7 @@ public class Waypoints : MonoBehaviour {
 	
 	/// <summary>
 	/// Numbers the waypoints first, so each line's order and index follow list order. Line times
-	/// are set while the total is still growing, so time is final only for the last line. The
-	/// cumulative pass below runs after the total is complete.
+	/// are set in the cumulative pass below, which runs after the total is complete.
 	/// </summary>
 	void MakeLines() {
 		
@@ -539,7 +539,6 @@ public class Waypoints : MonoBehaviour {
 				wpl.w0.wpi = lastWPI;
 				wpl.w1.wpi = wpi;
 				waypointsDistance += wpl.distance;
-				wpl.time = wpl.distance * invWaypointsDistance;
 				wpl.order = i;
 				++i;
 				waypointLines.Add(wpl);
@@ -553,6 +552,7 @@ public class Waypoints : MonoBehaviour {
 		float accum = 0;
 		foreach( WayPointLine wpl in waypointLines ) {
 			wpl.accDistance = accum;
+			wpl.time = wpl.distance * invWaypointsDistance;
 			wpl.accTime = accum * invWaypointsDistance;
 			accum += wpl.distance;
 		}

@@ -193,6 +193,30 @@ public class CombatRuleTests : IClassFixture<Servers>
 	}
 
 	[Fact]
+	public void ASwingWhileAnEnemyWithoutARiposteWatchesAndASequenceEndingInItsIntroLetTheFightGoOn()
+	{
+		var queue = InLevel();
+		queue.elements[0].sequence.reactionList.RemoveAll(r => r.step == CombatSequenceStepType.RIPOSTE);
+		Fight(queue);
+		Until("NORTH: enemy_watch");
+		Host.Run("axis Vertical 1", "axis Vertical 0");
+		Until("NORTH: enemy_arm");
+		Assert.Equal(-1, Play.Find(lines, "error: "));
+
+		queue = InLevel();
+		var moves = queue.elements[0].sequence;
+		var introLast = queue.gameObject.AddComponent<EnemyCombatSequence>();
+		introLast.activeCombatSequenceList = new List<EnemyCombatSequenceItem> { moves.activeCombatSequenceList[1], moves.activeCombatSequenceList[0] };
+		introLast.reactionList = moves.reactionList;
+		queue.elements[0].sequence = introLast;
+		Fight(queue);
+		Until("NORTH: enemy_intro");
+		Until("NORTH: enemy_watch");
+		Until("NORTH: enemy_watch");
+		Assert.Equal(-1, Play.Find(lines, "error: "));
+	}
+
+	[Fact]
 	public void ACycleSendsTheEnemyWithItsFollowerBehindTheRestOfTheQueue()
 	{
 		var queue = InLevel();

@@ -42,6 +42,10 @@ public class LanguageTests : IClassFixture<Servers>
 		var lines = Play.Run(Play.PreparedSave(servers), ToEnglish.Split('\n'), "--server", servers.url + "broken/", "--lang-check");
 		Play.InOrder(lines, "Loaded FR", ": francais", ": selection", ": bienvenue");
 		Assert.Equal(-1, Play.Find(lines, ": english"));
+
+		lines = Play.Run(Play.PreparedSave(servers), new[] { "wait 20" }, "--server", servers.url + "nolang/", "--lang-check");
+		Play.InOrder(lines, ": bienvenue");
+		Assert.Equal(-1, Play.Find(lines, "error: "));
 	}
 
 	[Fact]

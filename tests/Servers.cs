@@ -5,7 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
-/// <summary>The stand-in servers of stubs/server, served on 127.0.0.1 as the README starts them; "broken/" lacks one bundle and one spoken language name.</summary>
+/// <summary>The stand-in servers of stubs/server, served on 127.0.0.1 as the README starts them; "broken/" lacks one bundle and one spoken language name, "nolang/" the language index.</summary>
 public sealed class Servers : IDisposable
 {
 	public readonly string url;
@@ -23,6 +23,8 @@ public sealed class Servers : IDisposable
 		CopyTree(Path.Combine(repo, "stubs", "server"), Path.Combine(root, "broken"));
 		File.Delete(Path.Combine(root, "broken", "assets", "0.3", "win", "menu.fr"));
 		File.Delete(Path.Combine(root, "broken", "lang", "EN", "english.mp3"));
+		CopyTree(Path.Combine(repo, "stubs", "server"), Path.Combine(root, "nolang"));
+		File.Delete(Path.Combine(root, "nolang", "lang", "lang.xml"));
 		var listener = new TcpListener(IPAddress.Loopback, 0);
 		listener.Start();
 		int port = ((IPEndPoint)listener.LocalEndpoint).Port;

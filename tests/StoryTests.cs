@@ -144,11 +144,20 @@ public class StoryRuleTests : IClassFixture<Servers>
 	}
 
 	[Fact]
-	public void ADestroyedSilencingDialogueGivesLouiseBack()
+	public void ADestroyedSilencingDialogueGivesLouiseBack_AndARestartedOrEndedOneHoldsHerOnce()
 	{
 		InProcess.Level(servers);
 		Assert.Equal(1, Louise.current.stateLock);
+		GameObject.Find("Dialogue").GetComponent<DialogueSequence>().StartDialogue();
+		Assert.Equal(1, Louise.current.stateLock);
 		UnityEngine.Object.Destroy(GameObject.Find("Dialogue"));
+		InProcess.Frames(0.1f);
+		Assert.Equal(0, Louise.current.stateLock);
+
+		InProcess.Level(servers);
+		GameObject.Find("Dialogue").GetComponent<DialogueSequence>().loopSequence = false;
+		InProcess.Frames(6);
+		GameObject.Find("Gate").GetComponent<CheckPoint>().OnCheckPointDone();
 		InProcess.Frames(0.1f);
 		Assert.Equal(0, Louise.current.stateLock);
 	}

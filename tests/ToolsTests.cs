@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -58,8 +59,8 @@ public class ToolsTests : IClassFixture<Servers>
 	public void SampleRateChangeLogsTheRateThenOpensTheScreenDebugThatLogsTheEngine()
 	{
 		var lines = Play.Run(Play.NewSave(), new[] { "wait 1" }, "--scene", "TBE_SRChange");
-		int at = Play.Find(lines, "Audio Sample Rate Set To: 48000");
-		foreach (string t in new[] { "TBE: On Start", "Core: v1.1.2", "License: stand-in", "Num Sources: 0", "Sample Rate: 48000", "Buffer Size: 1024", "Model: Desktop PC", "OS: Windows", "TBE: End Start" })
+		int at = Play.Find(lines, "Audio Sample Rate Set To: 44100");
+		foreach (string t in new[] { "TBE: On Start", "Core: v1.1.2", "License: stand-in", "Num Sources: 0", "Sample Rate: 44100", "Buffer Size: 1024", "Model: Desktop PC", "OS: Windows", "TBE: End Start" })
 		{
 			Assert.True(at >= 0 && (at = Play.Find(lines, t, at)) >= 0, t + "\n" + string.Join("\n", lines));
 		}
@@ -126,11 +127,15 @@ public class ToolSceneTests
 	public void RandomSpawnPutsBlakeInTheRoomOffItsDiagonal()
 	{
 		InProcess.Open("RandomSpawn");
-		Vector3 p = GameObject.Find("Blake").transform.position;
-		float x = (p.x - 10) / 8, z = (p.z - 20) / 30;
-		Assert.InRange(x, 0f, 1f);
-		Assert.InRange(z, 0f, 1f);
-		Assert.NotEqual(x, z, 3);
+		for (int i = 0; i < 4; i++)
+		{
+			Vector3 p = GameObject.Find("Blake").transform.position;
+			float x = (p.x - 6) / 8, z = (p.z - 5) / 30;
+			Assert.InRange(x, 0f, 1f);
+			Assert.InRange(z, 0f, 1f);
+			Assert.NotEqual(x, z, 3);
+			GameObject.Find("Room").SendMessage("Awake");
+		}
 	}
 
 	[Fact]
@@ -146,6 +151,7 @@ public class ToolSceneTests
 			Host.Frame();
 			steps.Add(Vector3.Distance(last, last = cube.transform.position));
 			volumes.Add(cube.GetComponent<AudioSource>().volume);
+			Assert.True(Math.Abs(last.x) <= 5 && Math.Abs(last.z) <= 5, last.ToString());
 		}
 		Assert.Equal(new HashSet<float> { 0f, 1f }, volumes);
 		float fastest = 0;
@@ -256,5 +262,17 @@ public class ScreenTests : IClassFixture<Servers>
 			"axis Horizontal 1", "wait 0.3", "axis Horizontal 0", "wait 3", "tap Action 2", "wait 1");
 		Assert.True(hider.activeSelf, string.Join("\n", lines));
 		Assert.Contains(lines, l => l.EndsWith(": screenOn (vol 1)"));
+	}
+
+	[Fact]
+	public void TheMenuSteersWithASoundMissingFromItsList()
+	{
+		var lines = InProcess.Open("Nav - Init", Play.PreparedSave(servers), servers.url + "ok/");
+		Host.Run("wait 21");
+		var menu = GameObject.Find("Menu").GetComponent<MainMenu>();
+		((List<Sound>)typeof(MainMenu).GetField("menuSounds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu)).Insert(0, null);
+		int from = lines.Count;
+		Host.Run("tap Action 2", "wait 3", "axis Horizontal 1", "wait 0.3", "axis Horizontal 0", "wait 1");
+		Assert.True(Play.Find(lines, ": gauche-droite", from) > 0 && Play.Find(lines, "error: ", from) < 0, string.Join("\n", lines));
 	}
 }

@@ -189,6 +189,7 @@ public class UtilsTests
 		Assert.Equal("ui/click", d.assetDBpath);
 		Assert.True(d.Equals(new SoundDescription("click", "Audio/", "Assets/Resources/Audio/ui/click.wav", ".wav", 0.5f)));
 		Assert.False(d.Equals(new SoundDescription("click", "Audio/", "Assets/Resources/Audio/fx/click.wav", ".wav")));
+		Assert.Equal(("ui/click.wav", "ui/click"), (SoundDescription.Clone(d).path, SoundDescription.Clone(d).assetDBpath));
 	}
 
 	[Fact]
@@ -214,9 +215,11 @@ public class UtilsTests
 		var clip = new ExternAudioClip { m_defaultAudioClipPath = "Audio/intro.wav" };
 		Set(clip, "m_externDataKey", "intro");
 		Assert.Equal("Audio/intro.wav(default) key:intro", clip.getKey());
+		Assert.Null((string)clip);
 		Set(clip, "m_extern", true);
 		clip.setExternData(names);
 		Assert.Equal("Audio/fr/intro.wav", (string)clip);
+		clip.destroy();
 		Assert.Equal("Audio/fr/intro.wav key:intro", clip.getKey());
 	}
 
@@ -235,6 +238,12 @@ public class UtilsTests
 		config.builds = new List<BuildDescriptor> { new BuildDescriptor { scenes = new List<SceneDescriptor> { s4, s2, Scene(0, 2, false), off, Scene(1, -1, true) } } };
 		var data = new GameData(GameController.current, config);
 		Assert.Equal(new[] { s2, s4 }, data.gameScenes);
+		SceneDescriptor last = Scene(2, 0, true);
+		config.builds.Add(new BuildDescriptor { scenes = new List<SceneDescriptor> { Scene(0, 1, false), Scene(1, 2, true), last } });
+		config.activeBuildIndex = 1;
+		Assert.Contains(last, new GameData(GameController.current, config).gameScenes);
+		config.activeBuildIndex = 0;
+		data = new GameData(GameController.current, config);
 
 		foreach (string scene in new[] { "S2", "S4", "S2", "S1" })
 		{
@@ -247,5 +256,10 @@ public class UtilsTests
 		data.Reset();
 		Assert.False(data.saveExists);
 		Assert.True(data.IsAfterLastSaved(s2));
+
+		PlayerPrefs.SetInt("isLoggedIn", 1);
+		new GameData(GameController.current, config).FullReset();
+		new GameData(GameController.current, config);
+		Assert.False(GameController.godMode);
 	}
 }

@@ -14,7 +14,7 @@ namespace UnityEngine
 
 		public Vector3 size { get { return boxSize; } }
 
-		internal Vector3 min { get { return center - boxSize * 0.5f; } }
+		public Vector3 min { get { return center - boxSize * 0.5f; } }
 		internal Vector3 max { get { return center + boxSize * 0.5f; } }
 	}
 }
