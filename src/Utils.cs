@@ -49,10 +49,9 @@ public class Utils {
 
     public static T GetRandomEnum<T>()
     {
-        System.Array A = System.Enum.GetValues(typeof(T));
+        System.Array values = System.Enum.GetValues(typeof(T));
         // The integer upper bound is exclusive, so every enum value can be picked.
-        T V = (T) A.GetValue(UnityEngine.Random.Range(0,A.Length));
-        return V;
+        return (T) values.GetValue(UnityEngine.Random.Range(0,values.Length));
     }
     
     public static string CalculateMD5Hash(string input)
