@@ -56,8 +56,8 @@ public class XMLNode : Hashtable
         // Path segments are separated by '>'. For example, "items>2>name" reads key items, then
         // element 2 of that list, then key name.
         string[] parts = path.Split('>');
-        XMLNode nodeA = this;
-        XMLNodeList nodeListB = null;
+        XMLNode currentNode = this;
+        XMLNodeList currentList = null;
         bool isIndex = false;
         for (int i = 0; i < parts.Length; i++)
         {
@@ -65,20 +65,19 @@ public class XMLNode : Hashtable
             {
                 // A segment that follows a list must be an integer index. int.Parse throws on
                 // anything else, and an out-of-range index throws too.
-                var nodeB = nodeListB[int.Parse(parts[i])];
-                nodeA = (XMLNode)nodeB;
+                currentNode = (XMLNode)currentList[int.Parse(parts[i])];
                 isIndex = false;
             }
             else
             {
                 // A missing key gives null from Hashtable. Any value that is not a list is
                 // returned at once, and later segments are ignored.
-                object o = nodeA[parts[i]];
+                object o = currentNode[parts[i]];
                 if (o is ArrayList)
                 {
                     // Lists must be stored as XMLNodeList, because a plain ArrayList fails this
                     // cast.
-                    nodeListB = (XMLNodeList)(o as ArrayList);
+                    currentList = (XMLNodeList)(o as ArrayList);
                     isIndex = true;
                 }
                 else
@@ -88,6 +87,6 @@ public class XMLNode : Hashtable
             }
         }
         // A path that ends on a list key returns the whole list instead of a node.
-        return (isIndex) ? nodeListB : (object)nodeA;
+        return (isIndex) ? currentList : (object)currentNode;
     }
 }
