@@ -21,8 +21,7 @@ public class XMLNode : Hashtable
     /// <returns>A instance of NodeArrayList if the node indeed holds multiple nodes, else returns null.</returns>
     public XMLNodeList GetNodeList(string path)
     {
-        object obj = GetObject(path);
-        return obj as XMLNodeList;
+        return GetObject(path) as XMLNodeList;
     }
 
     /// <summary>
