@@ -194,7 +194,7 @@ public class ABLInit : MonoBehaviour {
 		if(choseLang)
 		{
 			// The node name must match a Lang member after upper-casing, or Enum.Parse throws.
-			gameData.lang = (Lang)(int)Enum.Parse(typeof(Lang), chosenLang.ToUpper());
+			gameData.lang = (Lang)Enum.Parse(typeof(Lang), chosenLang.ToUpper());
 			gameData.WritePlayerPrefs();
 		}
 			

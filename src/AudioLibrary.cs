@@ -41,7 +41,7 @@ public class AudioLibrary : MonoBehaviour
 				s.description.m_stepDelay.setExternData( LangConfig.instance.currentFloatData );
 				s.description.m_defaultVolume.setExternData( LangConfig.instance.currentFloatData );
 			}
-			AudioClip clip = (AudioClip)s.m_clip.audioClip;
+			AudioClip clip = s.m_clip.audioClip;
 			s.description.forcedDuration = (float)s.description.m_forcedDuration;
 			s.description.stepDelay = (float)s.description.m_stepDelay;
 			s.description.defaultVolume = (float)s.description.m_defaultVolume;

@@ -53,7 +53,7 @@ public class AudioManager : MonoBehaviour
 				go = new GameObject();
 				go.name = "AudioManager";
 				DontDestroyOnLoad( go );
-				_instance = go.AddComponent<AudioManager>() as AudioManager;
+				_instance = go.AddComponent<AudioManager>();
 			} else {
 				_instance = go.GetComponent<AudioManager>();
 			}
