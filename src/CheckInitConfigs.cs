@@ -860,7 +860,7 @@ public class CheckInitConfigs : MonoBehaviour
         PlayerPrefs.SetInt("firstLoadDone",1);
 
 
-        game.analytics.SendEvent("game.lang", "using", game.lang.ToString(),null,null,null,null,null,null,null,null);
+        game.analytics.SendEvent("game.lang", "using", game.lang.ToString());
 
         GAnalytics.gua.sendEventHit("lang", "using", game.lang.ToString(), -1);
 
