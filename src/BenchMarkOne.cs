@@ -5,7 +5,7 @@ using UnityEngine.Audio;
 public class BenchMarkSourceObject
 {
 	public AudioSource audioSource;
-	public TBE_3DCore.TBE_Filter tbeFiter;
+	public TBE_3DCore.TBE_Filter tbeFilter;
 	public GameObject gameObject;
 	public bool activated;
 }
@@ -60,7 +60,7 @@ public class BenchMarkOne : MonoBehaviour {
 		newSourceObject.gameObject = new GameObject();
 		newSourceObject.gameObject.name = "Source" + numSources.ToString();
 		newSourceObject.audioSource = newSourceObject.gameObject.AddComponent<AudioSource>();
-		newSourceObject.tbeFiter = newSourceObject.gameObject.AddComponent<TBE_3DCore.TBE_Filter>();
+		newSourceObject.tbeFilter = newSourceObject.gameObject.AddComponent<TBE_3DCore.TBE_Filter>();
 		newSourceObject.gameObject.transform.parent = this.transform;
 		
 		newSourceObject.audioSource.outputAudioMixerGroup = audioMixerGroup;
@@ -113,7 +113,7 @@ public class BenchMarkOne : MonoBehaviour {
 		// Deactivation mutes and disables the filter but keeps the source playing and counted in
 		// numSources.
 		Source.audioSource.mute = true;
-		Source.tbeFiter.enabled = false;
+		Source.tbeFilter.enabled = false;
 		activeSources--;
 	}
 
@@ -137,7 +137,7 @@ public class BenchMarkOne : MonoBehaviour {
 		BenchMarkSourceObject Source = sources[index];
 		Source.activated = true;
 		Source.audioSource.mute = false;
-		Source.tbeFiter.enabled = true;
+		Source.tbeFilter.enabled = true;
 		activeSources++;
 	}
 
