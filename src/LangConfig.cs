@@ -104,7 +104,7 @@ public class LangConfig : MonoBehaviour {
         // These casts throw if the asset at the path is another ScriptableObject type. The results
         // are unused; the calls only fill the caches.
         var audioData = (ExternAudioClipData)getCurrentAudioClipData(langExt);
-        var languageData = (ExternFloatData)getCurrentFloatData(langExt);
+        var floatData = (ExternFloatData)getCurrentFloatData(langExt);
 	}
 }
 
