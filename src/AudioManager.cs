@@ -71,8 +71,8 @@ public class AudioManager : MonoBehaviour
 		listCache.Clear();
 		soundNames.Clear();
 		
-		foreach( AudioLibrary sl1 in audioLibraries ) {
-			foreach( Sound s in sl1.sounds ) {
+		foreach( AudioLibrary library in audioLibraries ) {
+			foreach( Sound s in library.sounds ) {
 				AddSound( s );
 			}
 		}
