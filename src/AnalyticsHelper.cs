@@ -36,9 +36,7 @@ public class AnalyticsHelper : MonoBehaviour {
 		// systemLang is always appended, so callers must not pass it as one of their keys.
 		dict.Add("systemLang", Application.systemLanguage.ToString());
 
-		AnalyticsResult r = AnalyticsResult.UnsupportedPlatform;
-            r = Analytics.CustomEvent(CustomEventName(eventName), dict);
-        return r;
+        return Analytics.CustomEvent(CustomEventName(eventName), dict);
     }
 
     private string NToString(object Value)
