@@ -12,9 +12,7 @@ public class Sound
 	public ExternAudioClip m_clip;
 	AudioClip _clip;
 
-#pragma warning disable CS0414
 	public static bool debug = false;
-#pragma warning restore CS0414
 
 	public AudioClip audioClip
 	{
