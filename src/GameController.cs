@@ -252,9 +252,9 @@ public class GameController : MonoBehaviour
 		canLoadNewScene = false;
 		
 		SceneDescriptor current	= gameData.buildConfig.getSceneDescriptor(SceneConfig.current.currentSceneIndex);
-		SceneDescriptor nextScne					= gameData.buildConfig.getSceneDescriptor(sceneNum);
+		SceneDescriptor nextScene					= gameData.buildConfig.getSceneDescriptor(sceneNum);
 
-		LoadNextScene(current, nextScne);
+		LoadNextScene(current, nextScene);
 	}
 	public void LoadScene(string sceneName)
 	{
@@ -265,9 +265,9 @@ public class GameController : MonoBehaviour
 		canLoadNewScene = false;
 		
 		SceneDescriptor current		= gameData.buildConfig.getSceneDescriptor(SceneConfig.current.currentSceneIndex);
-		SceneDescriptor nextScne					= gameData.buildConfig.getSceneDescriptor(sceneName);
+		SceneDescriptor nextScene					= gameData.buildConfig.getSceneDescriptor(sceneName);
 
-		LoadNextScene(current, nextScne);
+		LoadNextScene(current, nextScene);
 
 	}
 
