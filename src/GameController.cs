@@ -449,10 +449,8 @@ public class GameController : MonoBehaviour
 			yield break;
 		}
 		
-		float TimeInSeconds = timeToNextLife ;
 		float startTime = Time.realtimeSinceStartup;
-		float lastLogTime = startTime;
-		while( Time.realtimeSinceStartup < startTime + TimeInSeconds ) {
+		while( Time.realtimeSinceStartup < startTime + timeToNextLife ) {
 			yield return null;
 		}
 		
