@@ -336,8 +336,6 @@ public class EnemyCombatQueue : MonoBehaviour
 
         bool combatDone = false;
         currentQueueItemIndex = 0;
-        // Unused in the shown code.
-        string updateID = "ID_" + Time.time;
         while (combatDone == false)
         {
             // Runs again after every inner pass, but the inner loop only exits through the break
