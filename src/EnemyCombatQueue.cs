@@ -391,13 +391,13 @@ public class EnemyCombatQueue : MonoBehaviour
                 else
                 {
                     string soundName = getSoundNameByStepType();
-                    Sound blakeSound = null;
+                    Sound stepSound = null;
                     if (soundName != string.Empty)
                     {
                         // HIT_DIRECTION elements never pick a sound, so their steps stay silent.
                         if (currentCombatQueueElement.direction != CombatDirection.HIT_DIRECTION)
                         {
-                            blakeSound = AudioManager.instance.getRandomSoundByCategory(soundName);
+                            stepSound = AudioManager.instance.getRandomSoundByCategory(soundName);
                         }
                     }
 
@@ -405,9 +405,9 @@ public class EnemyCombatQueue : MonoBehaviour
 
                     // A stepDelay greater than zero in the sound's description takes the place of
                     // the item's value.
-                    if (blakeSound != null && blakeSound.description.stepDelay > 0)
+                    if (stepSound != null && stepSound.description.stepDelay > 0)
                     {
-                        stepDelay = blakeSound.description.stepDelay;
+                        stepDelay = stepSound.description.stepDelay;
                     }
 
                     // Only ARM and WATCHFUL start the activation timer that sets isStepDelayDone;
@@ -437,39 +437,39 @@ public class EnemyCombatQueue : MonoBehaviour
                         HeroCombatSlot.slots[currentCombatQueueElement.direction].audioSource1.Stop();
 
 
-                    if (currentSequenceItem.dontPlaySound == false && blakeSound != null)
+                    if (currentSequenceItem.dontPlaySound == false && stepSound != null)
                     {
 
                         if (currentSequenceItem.noDirectionForSound == false)
                         {
                             if (currentCombatQueueElement.direction == CombatDirection.MENUVOICE)
                             {
-                                blakeSound.playOneShot(GameController.current.audioSFX);
+                                stepSound.playOneShot(GameController.current.audioSFX);
                             }
                             else
                             {
-                                PlaySoundOnSlot(blakeSound, HeroCombatSlot.slots[currentCombatQueueElement.direction], currentSequenceItem.stepCategory);
+                                PlaySoundOnSlot(stepSound, HeroCombatSlot.slots[currentCombatQueueElement.direction], currentSequenceItem.stepCategory);
                             }
                         }
                         else
-                            blakeSound.playOneShot(Hero.current.audioSource);
+                            stepSound.playOneShot(Hero.current.audioSource);
                     }
 
                     float seqDuration = currentSequenceItem.duration;
                     bool forceCut = false;
-                    if (blakeSound != null && blakeSound.audioClip != null && currentSequenceItem.durationFromSound == true)
+                    if (stepSound != null && stepSound.audioClip != null && currentSequenceItem.durationFromSound == true)
                     {
                         // For ARM and WATCHFUL, a forcedDuration over zero caps the step; a forced
                         // WATCHFUL also cuts its sound at the end.
-                        if (blakeSound.description.forcedDuration > 0 && (currentSequenceItem.step == CombatSequenceStepType.ARM || currentSequenceItem.step == CombatSequenceStepType.WATCHFUL))
+                        if (stepSound.description.forcedDuration > 0 && (currentSequenceItem.step == CombatSequenceStepType.ARM || currentSequenceItem.step == CombatSequenceStepType.WATCHFUL))
                         {
-                            seqDuration = blakeSound.description.forcedDuration;
+                            seqDuration = stepSound.description.forcedDuration;
                             if (currentSequenceItem.step == CombatSequenceStepType.WATCHFUL)
                                 forceCut = true;
                         }
                         else
                         {
-                            seqDuration = blakeSound.audioClip.length;
+                            seqDuration = stepSound.audioClip.length;
                         }
                     }
 
