@@ -77,8 +77,8 @@ public class Cinematic : GameState {
 
 		// Waits out the environmental fade before startDelay begins.
 		if (muteEnvironmental && envFadeOut != 0) {
-			float fadeInStartTime = Time.time;
-			while ((Time.time - fadeInStartTime) <= envFadeOut){
+			float envFadeOutStartTime = Time.time;
+			while ((Time.time - envFadeOutStartTime) <= envFadeOut){
 				yield return true;
 			}
 		}
@@ -120,8 +120,8 @@ public class Cinematic : GameState {
 		End();
 
 		if (muteEnvironmental && envFadeIn != 0) {
-			float fadeOutStartTime = Time.time;
-			while ((Time.time - fadeOutStartTime) <= envFadeIn){
+			float envFadeInStartTime = Time.time;
+			while ((Time.time - envFadeInStartTime) <= envFadeIn){
 				yield return true;
 			}		
 		}
