@@ -44,7 +44,7 @@ public class ABLEventTrigger : MonoBehaviour
 				item.m_forceClip.setExternData(LangConfig.instance.currentAudioClipData);
 				item.m_delay.setExternData(LangConfig.instance.currentFloatData);
 			}
-			item.delay = (float)item.m_delay;
+			item.delay = item.m_delay;
 			item.forceClîp	= item.m_forceClip.audioClip;
 		}
 		if(doOnCheckpointUnlock && checkpoint != null) {
