@@ -235,13 +235,13 @@ public class ABLEventTrigger : MonoBehaviour
 
 				case ABLEventTriggerItemType.PlayLoopAudioObject:
 				case ABLEventTriggerItemType.PlayLoopStopAudioObject:
-					AudioSource source2 = go.GetComponent<AudioSource>();
-					if(source2 != null) {
+					AudioSource loopSource = go.GetComponent<AudioSource>();
+					if(loopSource != null) {
 						if(triggerItem.forceClîp != null)
-							source2.clip = triggerItem.forceClîp;
+							loopSource.clip = triggerItem.forceClîp;
 						
-						source2.loop = true;				
-						source2.Play();
+						loopSource.loop = true;				
+						loopSource.Play();
 					}
 					break;
 
@@ -262,22 +262,22 @@ public class ABLEventTrigger : MonoBehaviour
 				case ABLEventTriggerItemType.StopAudioObject:
 				case ABLEventTriggerItemType.StopPlayAudioObject:
 				case ABLEventTriggerItemType.StopPlayLoppeAudioObject:
-					AudioSource source3 = go.GetComponent<AudioSource>();
+					AudioSource stopSource = go.GetComponent<AudioSource>();
 					
-					if(source3 != null) {
-						source3.Stop();
+					if(stopSource != null) {
+						stopSource.Stop();
 					}
 					break;
 					
 				case ABLEventTriggerItemType.ActivateSource:
-					AudioGameObject ago = go.GetComponent<AudioGameObject>();
+					AudioGameObject sourceToActivate = go.GetComponent<AudioGameObject>();
 					// Assumes the target has an AudioGameObject; a missing component throws here.
-					ago.FadeInToActivate();
+					sourceToActivate.FadeInToActivate();
 					break;
 					
 				case ABLEventTriggerItemType.DeactivateSource:
-					AudioGameObject ago1 = go.GetComponent<AudioGameObject>();
-					ago1.FadeOutToDeactivate();
+					AudioGameObject sourceToDeactivate = go.GetComponent<AudioGameObject>();
+					sourceToDeactivate.FadeOutToDeactivate();
 					break;
 					
 				case ABLEventTriggerItemType.RegisterAudioLibrary:
