@@ -303,8 +303,7 @@ public class Combat : GameState {
 				Hero.current.masterMix.SetFloat("CombatCutoff", LowPassFrequencies.ON);
 				// While shielding, the environment is filtered at 0.4 times the ON cutoff. Without
 				// the shield it stays at ON for the whole fight.
-				float t = LowPassFrequencies.ON * environmentalVolumeModifier;
-				Hero.current.masterMix.SetFloat("EnvironmentCutoff", t);
+				Hero.current.masterMix.SetFloat("EnvironmentCutoff", LowPassFrequencies.ON * environmentalVolumeModifier);
 			}			
 			else{
 				Hero.current.masterMix.SetFloat("CombatCutoff", LowPassFrequencies.OFF);
