@@ -29,7 +29,7 @@ public class Combat : GameState {
 	/// exist.
 	/// </summary>
 	float defaultSlotsVolume = HeroCombatSlot.slots[CombatDirection.NORTH].audioSource.volume;
-	float environmentalVolumeModifier = 0.4f;
+	float environmentalCutoffModifier = 0.4f;
 
 	public override void Initialize ()
 	{
@@ -303,7 +303,7 @@ public class Combat : GameState {
 				Hero.current.masterMix.SetFloat("CombatCutoff", LowPassFrequencies.ON);
 				// While shielding, the environment is filtered at 0.4 times the ON cutoff. Without
 				// the shield it stays at ON for the whole fight.
-				Hero.current.masterMix.SetFloat("EnvironmentCutoff", LowPassFrequencies.ON * environmentalVolumeModifier);
+				Hero.current.masterMix.SetFloat("EnvironmentCutoff", LowPassFrequencies.ON * environmentalCutoffModifier);
 			}			
 			else{
 				Hero.current.masterMix.SetFloat("CombatCutoff", LowPassFrequencies.OFF);
