@@ -23,7 +23,7 @@ public class EnemyDefinitionData
     public EnemyStats stats;
 
     /// <summary>
-    /// Not used by the shown code.
+    /// Not used by the game.
     /// </summary>
     public enum SoundEventName
     {
