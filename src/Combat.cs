@@ -216,9 +216,9 @@ public class Combat : GameState {
 				CombatSystem.current.HitCurrentEnemy(swordHitDelay);
 		}
 
-		Sound s2 = AudioManager.instance.getRandomSoundByCategory(soundname);
-		if (s2 != null) {
-			s2.playOneShot(slot.audioSource2);
+		Sound swingSound = AudioManager.instance.getRandomSoundByCategory(soundname);
+		if (swingSound != null) {
+			swingSound.playOneShot(slot.audioSource2);
 		}
 
 		return;
