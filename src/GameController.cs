@@ -317,8 +317,6 @@ public class GameController : MonoBehaviour
 		RefreshScreenHider();
 		SpawnPoint sp = SpawnPoint.current;
 		
-		sp = SpawnPoint.current;
-		
 		if(sp == null){return;}
 		
 		GameObject spawn = sp.gameObject;
