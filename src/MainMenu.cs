@@ -93,7 +93,7 @@ public class MainMenu : MonoBehaviour {
     TreeNode ecraseok;
     ecraseok = new TreeNode();
     ecraseok.name = "ecraseok";
-    ecraseok.onSelect = delegate (TreeNode XMLNode) {    // Son pour confirmer le Nouveau Jeu.
+    ecraseok.onSelect = delegate (TreeNode node) {    // Son pour confirmer le Nouveau Jeu.
       StartCoroutine(OverwriteWarning());
     };
     ecraseok.onValidate = (node) => {       //Supprime les Save et commencerait le nouveau jeu.
@@ -382,12 +382,12 @@ public class MainMenu : MonoBehaviour {
     
     TreeNode tutojeu = new TreeNode();
     tutojeu.name = "tutojeu";
-    tutojeu.onSelect = (XMLNode) => {
+    tutojeu.onSelect = (node) => {
       seq.AddPlay(PlaySoundCoroutine("instructions", false, -0.3f));
     };
     TreeNode tutodialog = new TreeNode();
     tutodialog.name = "tutodialog";
-    tutodialog.onSelect = (XMLNode) => {
+    tutodialog.onSelect = (node) => {
       if(tuto != null) {
         tuto.StartDialogue();
         tutoPlaying = true;
