@@ -160,18 +160,18 @@ public class MainMenu : MonoBehaviour {
 
       // Spoken numbers start at 1, so the first scene plays clips ending in "01".
       int index = 1;
-      foreach (SceneDescriptor g in game.gameData.gameScenes) {
+      foreach (SceneDescriptor scene in game.gameData.gameScenes) {
         // Scenes are listed in order up to the last saved one; the first scene beyond it ends the
         // list.
-        if(game.gameData.IsAfterLastSaved(g)) {
+        if(game.gameData.IsAfterLastSaved(scene)) {
           break;
         }
 
         child = new TreeNode();
         // data holds the spoken number, the full name and the scene index to load, read back by
         // position below.
-        child.data = new object[]{index, g.fullName, g.index};
-        child.name = "Scene Launch : " + g.fullName;
+        child.data = new object[]{index, scene.fullName, scene.index};
+        child.name = "Scene Launch : " + scene.fullName;
         child.onSelect = (node) => {                    //Son pour confirmer la scene a lancer.
           Debug.Log("Scene Selectionnée :" + ((int)node.data[0]).ToString("D2") + " " + node.data[1]);
           seq.AddPlay(PlaySoundCoroutine("CHEAT_SCENE_M_1", false, 0f));
