@@ -510,7 +510,7 @@ public class InputController: MonoBehaviour {
 	}
 
 	bool pinching = false;
-	protected List<InputAction> g = new List<InputAction>();
+	protected List<InputAction> endedActions = new List<InputAction>();
 	protected bool update = true;
 	void Update() {
 		// While disabled, no phases advance and no input is read.
@@ -524,7 +524,7 @@ public class InputController: MonoBehaviour {
 			// Removal is postponed to the next loop because a foreach list cannot be changed while
 			// it is being iterated.
 			if (ia.phase >= InputPhase.ENDED) {
-				g.Add(ia);
+				endedActions.Add(ia);
 			}
 			else if (ia.phase != InputPhase.ON) {
 				// BEGIN and END each move up one phase per frame. ON stays until something ends
@@ -532,11 +532,11 @@ public class InputController: MonoBehaviour {
 				ia.phase = (InputPhase)((int)ia.phase+1);
 			}
 		}
-		foreach(InputAction ia in g) {
+		foreach(InputAction ia in endedActions) {
 			ia.dispose();
 			actions.Remove(ia);
 		}
-		g.Clear();
+		endedActions.Clear();
 		foreach(ButtonAction ba in buttonActions) {
 			// Button-up is handled before button-down, so a release and a press in the same frame
 			// end up as a fresh add.
