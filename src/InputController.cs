@@ -780,7 +780,6 @@ public class InputController: MonoBehaviour {
 	/// kept.
 	/// </summary>
 	void SetJoystickPalier(float y) {
-		JoystickSteps settings = GameController.current.joystickForwardSpeedConfig;
 		if (y > 0) {
 			currentJoystickValue = GameController.current.GetForwardPalier(y);
 		}
