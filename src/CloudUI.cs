@@ -119,10 +119,7 @@ public class CloudUI : MonoBehaviour
 			this.cloud2.color = col;
 			yield return null;
 		}
-		RawImage rawImage = this.cloud1;
-		Color color = this.color1;
-		this.cloud2.color = color;
-		rawImage.color = color;
+		this.cloud1.color = (this.cloud2.color = this.color1);
 		yield return null;
 		yield break;
 	}
