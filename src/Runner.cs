@@ -140,20 +140,20 @@ public class Runner : MonoBehaviour
 
     // Lane bits: left is bit 4 (16), center bit 3 (8), right bit 2 (4). XOR on a zeroed mask acts
     // as a plain set here.
-    uint mandatusMask = 0;
-    uint slitherMask = 0;
-    if(nextRwp.obstacleLeft){ mandatusMask ^= 16u; }
-    if(nextRwp.obstacleCenter){ mandatusMask ^= 8u; }
-    if(nextRwp.obstacleRight){ mandatusMask ^= 4u; }
+    uint obstacleMask = 0;
+    uint freeLaneMask = 0;
+    if(nextRwp.obstacleLeft){ obstacleMask ^= 16u; }
+    if(nextRwp.obstacleCenter){ obstacleMask ^= 8u; }
+    if(nextRwp.obstacleRight){ obstacleMask ^= 4u; }
 
     // Flipping all three lane bits gives the free lanes: e.g. obstacle only in center (8) gives
     // 16^4 = 20, left and right free.
-    slitherMask = mandatusMask ^ 28u;
+    freeLaneMask = obstacleMask ^ 28u;
 
     // With jumping enabled and the center lane free, bit 1 (2) is added as well. No check below
     // reads bit 1.
-    if(enableJump && isSet(slitherMask, 3)){
-      slitherMask ^= 2u;
+    if(enableJump && isSet(freeLaneMask, 3)){
+      freeLaneMask ^= 2u;
     }
 
     List<Sound> possibleInstructions = new List<Sound>();
@@ -161,13 +161,13 @@ public class Runner : MonoBehaviour
     Sound s = null;
     // Sidestep cues are offered only when the center lane is blocked, since the player starts each
     // segment centered.
-    if(isSet(mandatusMask, 3))
+    if(isSet(obstacleMask, 3))
     {
-      if(isSet(slitherMask, 4)){
+      if(isSet(freeLaneMask, 4)){
         s = AudioManager.instance.getRandomSoundByCategory(instructionsCategoryLeft);
         if(s != null){ possibleInstructions.Add(s);}
       }
-      if(isSet(slitherMask, 2)){
+      if(isSet(freeLaneMask, 2)){
         s = AudioManager.instance.getRandomSoundByCategory(instructionsCategoryRight);
         if(s != null){ possibleInstructions.Add(s);}
       }
