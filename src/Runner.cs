@@ -401,12 +401,12 @@ public class Runner : MonoBehaviour
                 || game.input.justDid (InputActionName.ATTACK_BEHIND) != null) {
               if (!alreadyPlaying) {
                 Sound sound = AudioManager.instance.getRandomSoundByCategory (warningSoundCategory);
-                Sound sound2 = AudioManager.instance.getRandomSoundByCategory (landSoundCategory);
+                Sound landSound = AudioManager.instance.getRandomSoundByCategory (landSoundCategory);
                 if (sound != null) {
 
                   sound.playOneShot(sourceInstructions.audioSource);
-                  if (sound2 != null) {
-                    sound2.playOneShot(sourceSteps.audioSource);
+                  if (landSound != null) {
+                    landSound.playOneShot(sourceSteps.audioSource);
                   }
                   StartCoroutine (secureSinglePlay (sound.audioClip.length * 2));
                 }
@@ -714,18 +714,18 @@ public class Runner : MonoBehaviour
 	/// </summary>
 	public RunnerWaypoint GetNextObstacle (RunnerWaypoint currentObstacle)
 	{
-		bool b = false;
+		bool foundCurrent = false;
 		RunnerWaypoint result = null;
 		foreach (RunnerWaypoint o in obstacles)
 		{
-			if (b)
+			if (foundCurrent)
 			{
 				result = o;
 				break;
 			}
-			if (o == currentObstacle && !b)
+			if (o == currentObstacle && !foundCurrent)
 			{
-				b = true;
+				foundCurrent = true;
 			}
 		}
 		return result;
