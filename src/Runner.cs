@@ -680,9 +680,8 @@ public class Runner : MonoBehaviour
 
   IEnumerator DelayLouiseJump (float delay = 0.4f)
   {
-    float duration = delay;
     float startTime = Time.time;
-    while (Time.time - startTime < duration) {
+    while (Time.time - startTime < delay) {
       yield return null;
     }
     // Louise's step source follows the step mute state after the delay.
