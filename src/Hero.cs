@@ -339,8 +339,7 @@ public class Hero : MonoBehaviour {
 		// Assumes CombatDirection values are 0 to N-1 in order. Any gap would break the wrap
 		// below.
 		var maxEnumIndex = Enum.GetValues (typeof(CombatDirection)).Length-1; //Le dernier element de CombatDirection
-		var idx =	(int)fromDirection;
-		var enumIndex = idx;
+		var enumIndex = (int)fromDirection;
 		// Drops full turns first. With four values, amount 5 becomes 1 and -6 becomes -2.
 		amount = amount % (maxEnumIndex+1);
 		var abs = Mathf.Abs (amount);
