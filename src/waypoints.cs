@@ -242,10 +242,9 @@ public class Waypoints : MonoBehaviour {
 
 	/// <summary>
 	/// Finds the line whose order is one less than wpdata's, and falls back to the last line; with
-	/// no lines it throws. The "next" and "previous" names are swapped compared with the order they
-	/// search for.
+	/// no lines it throws.
 	/// </summary>
-	public WPData GetNextLine (WPData wpdata) {
+	public WPData GetPreviousLine (WPData wpdata) {
 		int i = 0;
 		int count = waypointLines.Count;
 		WPData result = WPData.NULL;
@@ -263,7 +262,7 @@ public class Waypoints : MonoBehaviour {
 		return result;
 	}
 
-	public WPData GetPreviousLine( WPData wpdata) {
+	public WPData GetNextLine( WPData wpdata) {
 		int i = 0;
 		int count = waypointLines.Count;
 		WPData result = WPData.NULL;
