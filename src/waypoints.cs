@@ -347,27 +347,27 @@ public class Waypoints : MonoBehaviour {
 			wpd.from.y = wl.p0.y;
 						
 			// The projection is done my the dot product
-			Vector3 P = wl.p0 - wpd.from;
+			Vector3 probeToStart = wl.p0 - wpd.from;
 			// Perpendicular offset from the probe to the infinite line; its length is the distance
 			// to the line.
-			Vector3 _P = P - Vector3.Dot( P, wl.direction ) * wl.direction;
+			Vector3 probeToLine = probeToStart - Vector3.Dot( probeToStart, wl.direction ) * wl.direction;
 			
-			Vector3 P_ = _P + wpd.from - wl.p0;
-			float PPrime = Vector3.Dot (P_, wl.p0p1) / wl.distance;
+			Vector3 startToFoot = probeToLine + wpd.from - wl.p0;
+			float alongLine = Vector3.Dot (startToFoot, wl.p0p1) / wl.distance;
 
-			if (PPrime >= -0.1f && PPrime <= wl.distance + 0.1f) {
+			if (alongLine >= -0.1f && alongLine <= wl.distance + 0.1f) {
 				//at this point we found our new plane
 			} else {
 				//this is not the plane we are looking for
 				continue;
 			}
 
-			float distance = _P.magnitude;
+			float distance = probeToLine.magnitude;
 			if( distance < closestLineDistance ) {
 				closestLineDistance = distance;
 				wpd.line = wl;
-				wpd.lineTime = PPrime * wpd.line.invDistance;
-				wpd.to = _P + wpd.from;
+				wpd.lineTime = alongLine * wpd.line.invDistance;
+				wpd.to = probeToLine + wpd.from;
 			}
 		}
 		
