@@ -423,10 +423,10 @@ public class Waypoints : MonoBehaviour {
 				
 				// Distance still left on this line; for example, a line of 5 with 3 needed gives 2
 				// left and lineTime 0.6.
-				float lineTime = ( wpl.distance- ( distTime - accum ) );
+				float distanceLeft = ( wpl.distance- ( distTime - accum ) );
 				
 				wpd.line = wpl;
-				wpd.lineTime = 1 - lineTime * wpl.invDistance;
+				wpd.lineTime = 1 - distanceLeft * wpl.invDistance;
 				wpd.totalTime = ( wpd.line.accDistance + ( distTime - accum ) ) * invWaypointsDistance;
 				wpd.to = Vector3.Lerp( wpl.p0, wpl.p1, wpd.lineTime );
 				return wpd;
