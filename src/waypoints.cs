@@ -445,12 +445,12 @@ public class Waypoints : MonoBehaviour {
 		//clean NULL
 		waypoints.RemoveAll( item => item.waypointObject == null );
 		// on delete WP n'a plus de parent 
-		Transform[] cdts = GetComponentsInChildren<Transform>();
+		Transform[] childTransforms = GetComponentsInChildren<Transform>();
 		// on supprime les waypoints dont le rang parent a ete interrompu
 		foreach( WayPointItem wpi in waypoints )
 		{
 			var found = false;
-			foreach( Transform t in cdts)
+			foreach( Transform t in childTransforms)
 			{
 				if( t.gameObject.name== wpi.waypointObject.name )
 				{
@@ -496,10 +496,10 @@ public class Waypoints : MonoBehaviour {
 	public void Remove (GameObject waypoint)
 	{
 		WayPointItem item = null;
-		foreach (WayPointItem th in waypoints) {
-			if (th.waypointObject == waypoint)
+		foreach (WayPointItem it in waypoints) {
+			if (it.waypointObject == waypoint)
 			{
-				item = th;
+				item = it;
 			}
 		}
 		
