@@ -48,8 +48,8 @@ public class RandomMoveCube : MonoBehaviour {
         var currentPosition = gameObject.transform.position;
         // Travel time is distance over speed, so every move runs at about the same average speed
         // whatever its length.
-        float timeFactor = Vector3.Distance(transform.position, nextPosition);
-        float time = timeFactor / speed;
+        float distance = Vector3.Distance(transform.position, nextPosition);
+        float time = distance / speed;
         var startTime = Time.time;
         float t = 0f;
         while(time > Time.time - startTime){
