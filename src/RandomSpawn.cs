@@ -10,13 +10,13 @@ public class RandomSpawn : MonoBehaviour {
         var rcb = tbeRoom.GetComponent<Collider>().bounds;
         var tbesize = rcb.size;
         var sz = new Vector2(tbesize.x, tbesize.z);
-        var dif = new Vector2(sz.x * Random.value, sz.y * Random.value);
-        dif += new Vector2(
+        var randomPoint = new Vector2(sz.x * Random.value, sz.y * Random.value);
+        randomPoint += new Vector2(
                   rcb.min.x,
                   rcb.min.z);
         var oldPos = hero.gameObject.transform.position;
-        oldPos.x = dif.x;
-        oldPos.z = dif.y;
+        oldPos.x = randomPoint.x;
+        oldPos.z = randomPoint.y;
         hero.gameObject.transform.position = oldPos;
 
         // Random heading around the vertical axis, from 0 to 360 degrees.
