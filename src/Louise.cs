@@ -648,7 +648,7 @@ public class Louise : AudioGameObject {
     #endregion
 
     void OnTriggerEnter(Collider other) {
-        FloorScript fs = other.GetComponent<FloorScript>();;
+        FloorScript fs = other.GetComponent<FloorScript>();
         if(fs != null) {
             currentFloor = fs;
         }
@@ -660,7 +660,7 @@ public class Louise : AudioGameObject {
 
     void OnTriggerStay(Collider other) {
 
-        FloorScript fs = other.GetComponent<FloorScript>();;
+        FloorScript fs = other.GetComponent<FloorScript>();
         if(fs != null) {
             currentFloor = fs;
         }
@@ -672,7 +672,7 @@ public class Louise : AudioGameObject {
 
     void OnTriggerExit(Collider other) {
 
-        FloorScript fs = other.GetComponent<FloorScript>();;
+        FloorScript fs = other.GetComponent<FloorScript>();
         if(fs != null) {
             // Leaving any floor trigger clears currentFloor, even when another floor trigger still
             // overlaps; OnTriggerStay sets it again.
