@@ -9,16 +9,16 @@ public static class Triangulate {
 
 		int n = points.Count;
 		
-		float A = 0.0f;
+		float area = 0.0f;
 		
 		for( int p = n - 1, q = 0; q < n; p = q++ )
 		{
 			Vector3 pval = points[p];
 			Vector3 qval = points[q];
-			A += pval.x * qval.y - qval.x * pval.y;
+			area += pval.x * qval.y - qval.x * pval.y;
 		}
 		
-		return ( A * 0.5f );
+		return ( area * 0.5f );
 	}
 	
 	
@@ -32,17 +32,17 @@ public static class Triangulate {
 		if( n < 3 )
 			return indices.ToArray();
 		
-		int[]  V  = new int[n];
+		int[]  polygon  = new int[n];
 		
-		// V holds point indices in counter-clockwise order so that Snip's convexity test has one
-		// fixed sign.
+		// polygon holds point indices in counter-clockwise order so that Snip's convexity test has
+		// one fixed sign.
 		if ( Area(points) > 0 ) {
 			for( int v = 0; v < n; v++ )
-				V[v] = v;
+				polygon[v] = v;
 		}
 		else {
 			for( int v = 0; v < n; v++ )
-				V[v] = (n - 1) - v;
+				polygon[v] = (n - 1) - v;
 		}
 		
 		int nv = n;
@@ -61,12 +61,12 @@ public static class Triangulate {
 			int u = v;    if ( nv <= u ) u = 0;     // previous
 			    v = u + 1;if ( nv <= v ) v = 0;     // new v    
 			int w = v + 1;if ( nv <= w ) w = 0;     // next    
-			if ( Snip(points,u,v,w,nv,V) ) 
+			if ( Snip(points,u,v,w,nv,polygon) ) 
 			{
 				int a,b,c,s,t;
 				
 				// true names of the vertices
-				a = V[u]; b = V[v]; c = V[w];
+				a = polygon[u]; b = polygon[v]; c = polygon[w];
 				
 				// output triangle
 				indices.Add( a );
@@ -77,7 +77,7 @@ public static class Triangulate {
 				
 				// remove v from remaining polygon
 				for( s = v, t = v + 1; t < nv; s++, t++ )
-					V[s] = V[t]; nv--;
+					polygon[s] = polygon[t]; nv--;
 				
 				// resest error detection counter
 				count = 2 * nv;
@@ -89,13 +89,13 @@ public static class Triangulate {
 		return indices.ToArray();
 	}
 
-	static bool Snip(List<Vector3> points, int u, int v, int w, int n, int[] V) {
+	static bool Snip(List<Vector3> points, int u, int v, int w, int n, int[] polygon) {
 		
 		int p;
 		
-		Vector3  A = points[V[u]];
-		Vector3  B = points[V[v]];
-		Vector3  C = points[V[w]];
+		Vector3  A = points[polygon[u]];
+		Vector3  B = points[polygon[v]];
+		Vector3  C = points[polygon[w]];
 		
 		// Rejects reflex corners and near-collinear ones, whose cross product is below
 		// Mathf.Epsilon.
@@ -109,7 +109,7 @@ public static class Triangulate {
 				continue;
 			}
 			
-			Vector3 P = points[V[p]];
+			Vector3 P = points[polygon[p]];
 			
 			// Any remaining vertex inside the candidate triangle means it is not an ear.
 			if ( InsideTriangle( (Vector2)A, (Vector2)B, (Vector2)C, (Vector2)P) ) {
