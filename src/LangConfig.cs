@@ -101,8 +101,8 @@ public class LangConfig : MonoBehaviour {
 			Debug.LogWarning("[LangConfig] using lang " + langExt);
 		}
 
-        // These casts throw if the asset at the path is another ScriptableObject type. The results
-        // are unused; the calls only fill the caches.
+        // An asset of another ScriptableObject type at the path is cached as null. The results are
+        // unused; the calls only fill the caches.
         var audioData = (ExternAudioClipData)getCurrentAudioClipData(langExt);
         var floatData = (ExternFloatData)getCurrentFloatData(langExt);
 	}
