@@ -55,7 +55,7 @@ public class CloudUI : MonoBehaviour
 		this.textureOffset2 = new Vector2(UnityEngine.Random.value, UnityEngine.Random.value);
 		// Random start angle in [-2π, 2π), so each instance starts drifting in a different
 		// direction.
-		this.time = (UnityEngine.Random.value - 0.5f) * 3.14159274f * 4f;
+		this.time = (UnityEngine.Random.value - 0.5f) * Mathf.PI * 4f;
 		// Applies the texture offsets before the first rendered frame.
 		this.Update();
 	}

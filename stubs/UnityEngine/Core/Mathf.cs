@@ -6,6 +6,7 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public const float Epsilon = float.Epsilon;
+		public const float PI = (float)Math.PI;
 
 		public static float Lerp(float a, float b, float t)
 		{
