@@ -571,7 +571,7 @@ public class GameController : MonoBehaviour
 
 	protected Vector3 lastStepPosition = Vector3.zero;
 
-	protected float timeSinceLastStep = 0.0f;//to control the sound of steps
+	protected float lastStepTime = 0.0f;//to control the sound of steps
 	
 	
 	protected float lastTurnTime=0;
@@ -887,7 +887,7 @@ public class GameController : MonoBehaviour
 			return;
 		}
 		
-		float timeDistFromLastStep = Time.time - timeSinceLastStep;
+		float timeDistFromLastStep = Time.time - lastStepTime;
 		if( timeDistFromLastStep >= currentStepSoundCategory.timeInterval )
 		{
 			
@@ -908,7 +908,7 @@ public class GameController : MonoBehaviour
 					}
 				}
 			}
-			timeSinceLastStep = Time.time;
+			lastStepTime = Time.time;
 			lastStepPosition = currentPosition;
 		}
 		

@@ -689,7 +689,7 @@ public class Louise : AudioGameObject {
 
     protected Vector3 stepCurrpos;
 
-    protected float timeSinceLastStep = 0;
+    protected float lastStepTime = 0;
 
     protected StepSoundCategory stepSoundCatgeory;
     protected Vector3 stepLastPos = Vector3.zero;
@@ -699,9 +699,8 @@ public class Louise : AudioGameObject {
         // Speed from this frame's movement. Movement of zero skips the step logic.
         float v = Vector3.Distance(lastPosition, stepCurrpos) / Time.deltaTime;
         if(v > Mathf.Epsilon) {
-            // Despite its name, timeSinceLastStep holds the time of the last step, so t is the
-            // time elapsed since then.
-            float t = Time.time - timeSinceLastStep;
+            // t is the time elapsed since the last step.
+            float t = Time.time - lastStepTime;
             stepLastPos = stepCurrpos;
             // A waypoint's stepsInterval overrides the category interval only when it is positive.
             if(t >
@@ -739,7 +738,7 @@ public class Louise : AudioGameObject {
                     }
                 }
 
-                timeSinceLastStep = Time.time;
+                lastStepTime = Time.time;
                 lastStepPosition= stepCurrpos;
             }
         }
